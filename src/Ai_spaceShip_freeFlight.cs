@@ -147,6 +147,8 @@ public class Ai_spaceShip_freeFlight : BaseBehavior {
   
 
 	public void Stop_freeFlight()	{
+		StopCoroutine("IEnum_freeFlight");
+		StopCoroutine("IEnum_checkObstacles");
 	}
 
 }

@@ -181,7 +181,7 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 	}
 	
 	public virtual void OnRpc_destroyThis (PhotonPlayer attacker, Vector3 attackDir, float dmg) {
-		if (hp <= 0) return;
+		if (!isAlive) return;
 		isAlive = false;
 		
 		GameObject explosion = PoolManager.ins.GetObjectFromPool(p_explosionMedium, transform.position, transform.rotation);
@@ -358,9 +358,24 @@ IEnumerator IEnum_initByEventCaster() {
 	}
 }
 	public void InitDetectable (DetectionInfo info) {
+		ClearLock();
+		isDetected = info.isDetected;
+		detector = info.detector;
+		if (isDetected) InitByEventCaster();
 	}
 	
 	public void Disable() {
+		ClearLock();
+		isDetected = false;
+		StopCoroutine("IEnum_updateIndicator");
+		if (ins_indicator) ins_indicator.SetActive(false);
+	}
+	
+	void ClearLock () {
+		StopCoroutine("IEnum_aniForLockedOn");
+		if (detector) detector.lockedOnObjs.Remove(this);
+		isLockedOn = isOnLockOn = false;
+		detectedTime = 0;
 	}
 	
 	public void ShowHpSlider (float hpRatio) {

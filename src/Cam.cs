@@ -1,0 +1,5 @@
+using UnityEngine;
+
+/// <summary>Marks the game camera.</summary>
+public class Cam : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace J {
+	/// <summary>Marks a waypoint of a JPath.</summary>
+	public class JWaypoint : MonoBehaviour {
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MinMax {
+	public float min;
+	public float max;
+}

@@ -1,0 +1,3 @@
+/// <summary>The popup for creating a room.</summary>
+public class PopupCreateRoom : Popup {
+}

@@ -1,0 +1,3 @@
+/// <summary>The options popup.</summary>
+public class PopupOption : Popup {
+}

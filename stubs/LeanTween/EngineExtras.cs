@@ -1,0 +1,24 @@
+// Stand-in host loop for the extras (LeanTween, A* paths, Unity Ads): not any library's code.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static partial class Engine
+	{
+		static List<Action> nextFrame = new List<Action>();
+
+		// stand-in: runs the action at the start of the next frame
+		internal static void NextFrame(Action a) { nextFrame.Add(a); }
+
+		static partial void ResetExtras() { nextFrame.Clear(); LeanTween.Clear(); }
+
+		static partial void UpdateExtras()
+		{
+			List<Action> due = nextFrame;
+			nextFrame = new List<Action>();
+			foreach (Action a in due) a();
+			LeanTween.Tick();
+		}
+	}
+}

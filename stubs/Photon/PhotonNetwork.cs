@@ -1,0 +1,235 @@
+// Stand-in for Photon PUN's PhotonNetwork, settings and room options: not Photon PUN's code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using ExitGames.Client.Photon;
+
+public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, none = 4, au = 5 }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public class ServerSettings { public string AppID = ""; }
+public class TypedLobby { public string Name = ""; }
+public class RoomOptions
+{
+	public bool isVisible = true, isOpen = true;
+	public byte maxPlayers;
+	public Hashtable customRoomProperties;
+	public string[] customRoomPropertiesForLobby = new string[0];
+}
+
+public static class PhotonNetwork
+{
+	public static ServerSettings PhotonServerSettings = new ServerSettings();
+	public static PhotonPlayer player { get; private set; }
+	public static Room room { get; private set; }
+	static bool online, connecting, offline, lobby;
+	static string region;
+	static int serverMs, nextSerialize, session;
+	static List<Action> pending = new List<Action>();
+	static List<Room> rooms = new List<Room>();
+	static List<GameObject> instantiated = new List<GameObject>();
+	internal static Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
+
+	static PhotonNetwork() { Reset(); }
+
+	public static bool connected { get { return offline || online; } }
+	public static bool insideLobby { get { return online && lobby; } }
+	public static bool inRoom { get { return room != null; } }
+	public static bool isMasterClient { get { return offline || room != null && room.master == player; } }
+	public static double time { get { return serverMs / 1000.0; } }
+	public static int countOfPlayers { get { return rooms.Sum(r => r.playerCount) + (online && room == null ? 1 : 0); } }
+	// stand-in: no cloud here, the address names the region's in-process server
+	public static string ServerAddress { get { return online ? "stand-in-" + region : "<not connected>"; } }
+
+	public static bool offlineMode
+	{
+		get { return offline; }
+		set
+		{
+			if (value == offline) return;
+			if (value && (online || connecting)) { Debug.LogError("Can't start OFFLINE mode while connected!"); return; }
+			offline = value;
+			if (!value) LeaveRoom();
+		}
+	}
+
+	public static bool OverrideBestCloudServer(CloudRegionCode region)
+	{
+		PlayerPrefs.SetString("PUNCloudBestRegion", region.ToString());
+		return true;
+	}
+
+	public static bool ConnectToBestCloudServer(string gameVersion)
+	{
+		if (online || connecting) { Debug.LogWarning("ConnectToBestCloudServer() failed. Can only connect while disconnected."); return false; }
+		if (offline) { offlineMode = false; Debug.LogWarning("ConnectToBestCloudServer() disabled the offline mode. No longer offline."); }
+		region = PlayerPrefs.GetString("PUNCloudBestRegion");
+		// stand-in: no regions to ping here, the first one is the best
+		if (region == "") PlayerPrefs.SetString("PUNCloudBestRegion", region = CloudRegionCode.eu.ToString());
+		connecting = true;
+		Op(() => { connecting = false; online = lobby = true; Send("OnJoinedLobby"); });
+		return true;
+	}
+
+	public static void Disconnect()
+	{
+		if (!connected && !connecting) return;
+		bool wasInRoom = room != null;
+		if (wasInRoom)
+		{
+			foreach (GameObject go in instantiated) if (go) UnityEngine.Object.Destroy(go);
+			LeaveRoom();
+		}
+		offline = online = connecting = lobby = false;
+		session++;
+		pending.Add(() => { if (wasInRoom) Send("OnLeftRoom"); Send("OnDisconnectedFromPhoton"); });
+	}
+
+	public static bool CreateRoom(string roomName) { return Enter(roomName, null, true, false); }
+	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return Enter(roomName, roomOptions, true, false); }
+	public static bool JoinRoom(string roomName) { return Enter(roomName, null, false, true); }
+	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return Enter(roomName, roomOptions, true, true); }
+
+	static bool Enter(string name, RoomOptions options, bool create, bool join)
+	{
+		options = options ?? new RoomOptions();
+		if (offline && room == null)
+		{
+			Join(new Room(name, options));
+			pending.Add(() => Joined(true));
+			return true;
+		}
+		if (!online || connecting || room != null) { Debug.LogError("Operation failed. Client is not on Master Server or not yet ready to call operations."); return false; }
+		Op(() =>
+		{
+			Room r = rooms.Find(x => x.name == name);
+			int code = r == null ? (create ? 0 : 32758) : !join ? 32766 : !r.open ? 32764 : r.full ? 32765 : 0;
+			if (code != 0)
+			{
+				Send(join ? "OnPhotonJoinRoomFailed" : "OnPhotonCreateRoomFailed", new object[] { (short)code, code == 32758 ? "Game does not exist"
+					: code == 32766 ? "A game with the specified id already exist." : code == 32764 ? "Game closed" : "Game full" });
+				return;
+			}
+			bool made = r == null;
+			if (made) rooms.Add(r = new Room(name ?? Guid.NewGuid().ToString(), options));
+			Join(r);
+			Joined(made);
+		});
+		return true;
+	}
+
+	static void Join(Room r)
+	{
+		room = r;
+		lobby = false;
+		player.ID = r.NewId();
+		r.players.Add(player);
+	}
+
+	static void Joined(bool made)
+	{
+		if (made) Send("OnCreatedRoom");
+		Send("OnJoinedRoom");
+	}
+
+	static void LeaveRoom()
+	{
+		if (room == null) return;
+		room.players.Remove(player);
+		if (room.playerCount == 0) rooms.Remove(room);
+		room = null;
+		player.ID = -1;
+		instantiated.Clear();
+	}
+
+	public static RoomInfo[] GetRoomList()
+	{
+		return insideLobby ? rooms.Where(r => r.visible && r.open && !r.full).Select(r => new RoomInfo(r)).ToArray() : new RoomInfo[0];
+	}
+
+	// stand-in: a room that another client made, with the players in it
+	public static Room AddRoom(string roomName, RoomOptions roomOptions, params string[] playerNames)
+	{
+		Room r = new Room(roomName, roomOptions);
+		rooms.Add(r);
+		foreach (string n in playerNames) r.AddPlayer(n);
+		return r;
+	}
+
+	internal static void RemoveRoom(Room r) { rooms.Remove(r); }
+
+	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
+	{
+		GameObject prefab = room == null ? null : Resources.Load(prefabName, typeof(GameObject)) as GameObject;
+		if (!prefab) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + (room == null ? ". Client should be in a room." : ". Verify the Prefab is in a Resources folder.")); return null; }
+		PhotonView[] vs = prefab.GetComponentsInChildren<PhotonView>(true);
+		int id = player.ID * 1000;
+		foreach (PhotonView v in vs) { v.ownerId = player.ID; v.viewIdField = id = FreeId(id); }
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+		foreach (PhotonView v in vs) v.ownerId = v.viewIdField = 0;
+		instantiated.Add(go);
+		return go;
+	}
+
+	public static void Destroy(GameObject targetGo)
+	{
+		if (!targetGo) { Debug.LogError("Failed to 'network-remove' GameObject because it's null."); return; }
+		PhotonView v = targetGo.GetComponent<PhotonView>();
+		if (v && !v.isMine && !isMasterClient) { Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient: " + targetGo.name); return; }
+		instantiated.Remove(targetGo);
+		UnityEngine.Object.Destroy(targetGo);
+	}
+
+	internal static int FreeId(int after)
+	{
+		do after++; while (views.ContainsKey(after));
+		return after;
+	}
+
+	static void Op(Action a)
+	{
+		int s = session;
+		pending.Add(() => { if (s == session) a(); });
+	}
+
+	internal static void Later(string msg, object arg) { pending.Add(() => Send(msg, arg)); }
+
+	static void Send(string msg, object arg = null)
+	{
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.MonoBehaviour)).Select(o => ((Component)o).gameObject).Distinct().ToList())
+			if (go) go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+	}
+
+	internal static void Reset()
+	{
+		PhotonServerSettings = new ServerSettings();
+		player = new PhotonPlayer(true, -1, "");
+		room = null;
+		online = connecting = offline = lobby = false;
+		region = null;
+		serverMs = nextSerialize = 0;
+		session++;
+		pending.Clear();
+		rooms.Clear();
+		instantiated.Clear();
+		views.Clear();
+	}
+
+	internal static void Update()
+	{
+		serverMs += (int)(Time.fixedDeltaTime * 1000 + 0.5f);
+		List<Action> now = pending;
+		pending = new List<Action>();
+		foreach (Action a in now) a();
+		if (serverMs < nextSerialize) return;
+		nextSerialize = serverMs + 100;
+		if (!online || room == null || room.playerCount < 2) return;
+		foreach (PhotonView v in views.Values.ToList())
+			if (v && v.observed && v.isMine && v.gameObject.activeInHierarchy)
+			{
+				MethodInfo m = v.observed.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (m != null) m.Invoke(v.observed, BindingFlags.DoNotWrapExceptions, null, new object[] { new PhotonStream(true, null), new PhotonMessageInfo(player, serverMs, v) }, null);
+			}
+	}
+}

@@ -1,0 +1,139 @@
+// Stand-in for Photon PUN's PhotonView, Photon.MonoBehaviour, PhotonStream and PhotonMessageInfo: not Photon PUN's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Photon
+{
+	public class MonoBehaviour : UnityEngine.MonoBehaviour
+	{
+		public PhotonView photonView { get { return PhotonView.Get(this); } }
+	}
+}
+
+public static class Extensions
+{
+	public static PhotonView GetPhotonView(this GameObject go) { return go.GetComponent<PhotonView>(); }
+}
+
+public class PhotonMessageInfo
+{
+	int timeInt;
+	public PhotonPlayer sender;
+	public PhotonView photonView;
+
+	public PhotonMessageInfo() : this(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), null) { }
+	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view) { sender = player; timeInt = timestamp; photonView = view; }
+	public double timestamp { get { return (uint)timeInt / 1000.0; } }
+}
+
+public class PhotonStream
+{
+	bool write;
+	List<object> data;
+	int current;
+
+	public PhotonStream(bool write, object[] incomingData)
+	{
+		this.write = write;
+		data = incomingData == null ? new List<object>() : new List<object>(incomingData);
+	}
+
+	public bool isWriting { get { return write; } }
+	public bool isReading { get { return !write; } }
+	public int Count { get { return data.Count; } }
+	public object[] ToArray() { return data.ToArray(); }
+
+	public void SendNext(object obj)
+	{
+		if (write) data.Add(obj);
+		else Debug.LogError("Error: you cannot write/send to a stream that is in reading mode");
+	}
+
+	public object ReceiveNext()
+	{
+		if (write) { Debug.LogError("Error: you cannot read this stream that you are writing!"); return null; }
+		return data[current++];
+	}
+
+	public void Serialize<T>(ref T obj)
+	{
+		if (write) data.Add(obj);
+		else if (current < data.Count) obj = (T)data[current++];
+	}
+}
+
+public class PhotonView : Photon.MonoBehaviour
+{
+	public int ownerId;
+	public Component observed;
+	[SerializeField] internal int viewIdField;
+
+	public int viewID
+	{
+		get { return viewIdField; }
+		set
+		{
+			if (Find(viewIdField) == this) PhotonNetwork.views.Remove(viewIdField);
+			viewIdField = value;
+			if (value != 0) PhotonNetwork.views[value] = this;
+		}
+	}
+
+	public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
+	public bool isMine { get { return ownerId == PhotonNetwork.player.ID || owner == null && PhotonNetwork.isMasterClient; } }
+
+	void Awake() { viewID = viewIdField != 0 ? viewIdField : PhotonNetwork.FreeId(0); }
+	void OnDestroy() { if (Find(viewIdField) == this) PhotonNetwork.views.Remove(viewIdField); }
+
+	public static PhotonView Find(int viewID)
+	{
+		PhotonView v;
+		PhotonNetwork.views.TryGetValue(viewID, out v);
+		return v;
+	}
+
+	public static PhotonView Get(Component component) { return component.GetComponent<PhotonView>(); }
+
+	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
+	{
+		if (target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered && (target != PhotonTargets.MasterClient || PhotonNetwork.isMasterClient))
+			ExecuteRpc(methodName, parameters);
+	}
+
+	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
+	{
+		if (targetPlayer == PhotonNetwork.player) ExecuteRpc(methodName, parameters);
+	}
+
+	void ExecuteRpc(string methodName, object[] args)
+	{
+		if (!PhotonNetwork.inRoom) { Debug.LogWarning("Cannot send RPCs in Lobby! RPC dropped."); return; }
+		bool found = false;
+		foreach (UnityEngine.MonoBehaviour mb in GetComponents<UnityEngine.MonoBehaviour>())
+		{
+			object[] call = null;
+			MethodInfo m = null;
+			for (Type t = mb.GetType(); t != null && m == null; t = t.BaseType)
+				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+					.FirstOrDefault(x => x.Name == methodName && x.IsDefined(typeof(RPC), true) && (call = Fit(x.GetParameters(), args)) != null);
+			if (m == null) continue;
+			found = true;
+			object r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, call, null);
+			if (r is IEnumerator) mb.StartCoroutine((IEnumerator)r);
+		}
+		if (!found) Debug.LogError("PhotonView with ID " + viewID + " has no method \"" + methodName + "\" marked with the [RPC] property that takes " + args.Length + " argument(s)");
+	}
+
+	object[] Fit(ParameterInfo[] ps, object[] args)
+	{
+		bool info = ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(PhotonMessageInfo);
+		if (ps.Length != args.Length && !info) return null;
+		for (int i = 0; i < args.Length; i++)
+			if (args[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(args[i])) return null;
+		return info ? args.Concat(new object[] { new PhotonMessageInfo(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), this) }).ToArray() : args;
+	}
+}

@@ -1,0 +1,68 @@
+// Stand-in for Unity's Transform: not Unity's code.
+using System.Collections;
+using System.Collections.Generic;
+namespace UnityEngine {
+	public class Transform : Component, IEnumerable {
+		internal Transform p;
+		internal List<Transform> kids = new List<Transform>();
+		public Vector3 localPosition;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+		public Transform parent { get { return p; } set { SetParent(value, true); } }
+		public void SetParent(Transform parent) { SetParent(parent, true); }
+		public void SetParent(Transform parent, bool worldPositionStays) {
+			Vector3 pos = position, s = lossyScale; Quaternion r = rotation;
+			bool was = go.activeInHierarchy;
+			if (p != null) p.kids.Remove(this);
+			p = parent;
+			if (p != null) { p.kids.Add(this); if (p.go.asset && !go.asset) Resources.MakeAsset(go); }
+			if (worldPositionStays) {
+				position = pos; rotation = r;
+				if (p != null) { Vector3 ps = p.lossyScale; localScale = new Vector3(s.x / ps.x, s.y / ps.y, s.z / ps.z); } else localScale = s;
+			}
+			if (was != go.activeInHierarchy) Engine.ActiveChanged(go, !was);
+		}
+		public Transform root { get { return p == null ? this : p.root; } }
+		public int childCount { get { return kids.Count; } }
+		public Transform GetChild(int index) { return kids[index]; }
+		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
+		public Transform Find(string name) {
+			Transform t = this;
+			foreach (string n in name.Split('/')) { t = t.kids.Find(k => k.go.name == n); if (t == null) return null; }
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+		public Vector3 position {
+			get { return p == null ? localPosition : p.TransformPoint(localPosition); }
+			set { localPosition = p == null ? value : p.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation {
+			get { return p == null ? localRotation : p.rotation * localRotation; }
+			set { localRotation = p == null ? value : Quaternion.Inverse(p.rotation) * value; }
+		}
+		public Vector3 lossyScale { get { return p == null ? localScale : Vector3.Scale(p.lossyScale, localScale); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 TransformPoint(Vector3 v) { v = localPosition + localRotation * Vector3.Scale(localScale, v); return p == null ? v : p.TransformPoint(v); }
+		public Vector3 InverseTransformPoint(Vector3 v) {
+			if (p != null) v = p.InverseTransformPoint(v);
+			v = Quaternion.Inverse(localRotation) * (v - localPosition);
+			return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
+		}
+		public Vector3 TransformDirection(Vector3 v) { return rotation * v; }
+		public Vector3 InverseTransformDirection(Vector3 v) { return Quaternion.Inverse(rotation) * v; }
+		public void Translate(Vector3 v, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? TransformDirection(v) : v; }
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z), relativeTo); }
+		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers), relativeTo); }
+		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
+		void Rotate(Quaternion q, Space s) { if (s == Space.Self) localRotation = localRotation * q; else rotation = q * rotation; }
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
+	}
+}
