@@ -145,7 +145,7 @@ public static class PhotonNetwork
 
 	public static RoomInfo[] GetRoomList()
 	{
-		return insideLobby ? rooms.Where(r => r.visible && r.open && !r.full).Select(r => new RoomInfo(r)).ToArray() : new RoomInfo[0];
+		return insideLobby ? rooms.Where(r => r.visible).Select(r => new RoomInfo(r)).ToArray() : new RoomInfo[0];
 	}
 
 	// stand-in: a room that another client made, with the players in it
