@@ -13,7 +13,6 @@ public class LobbyAndSingleMatchTests {
 	}
 
 	static JPopup.R P { get { return JPopup.instance.r; } }
-	static void Click(Component c) { c.SendMessage("OnClick"); }
 	static int Reds() { return Object.FindObjectsOfType<Unit>().Count(x => x.team == "red"); }
 	static void NoExceptions() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception")); }
 
@@ -75,7 +74,7 @@ public class LobbyAndSingleMatchTests {
 		Assert.True(P.popup_list.isShown);
 		Assert.Equal(new[] { "Select Map", "Desert", "Snow" }, new[] { P.lb_listTitle.text, P.lb_listItems[0].text, P.lb_listItems[1].text });
 		Assert.False(P.lb_listItems[2].gameObject.activeSelf);
-		Click(P.lb_listItems[1]);
+		P.lb_listItems[1].SendMessage("OnClick");
 		Assert.True(loaded);
 		Assert.Same(snow, u.selectedStage);
 		Assert.Equal(mode, snow.s1.mode);
@@ -98,13 +97,13 @@ public class LobbyAndSingleMatchTests {
 		Assert.StartsWith("Desert", P.lb_listItems[0].text);
 		Assert.Contains(" (8 players)", P.lb_listItems[0].text);
 		Assert.Contains(" (1 players)", P.lb_listItems[1].text);
-		Click(P.lb_listItems[0]);
+		P.lb_listItems[0].SendMessage("OnClick");
 		Stage desert = u.selectedStage;
 		Assert.Equal(Stage.Mode.TDM, desert.s1.mode);
 		Assert.True(lm.popup_roomList.isShown);
 		Assert.Equal(new[] { "d1 (3/8)", "d2 (5/8)" }, lm.popup_roomList.lb_rooms.Take(2).Select(x => x.text));
 		Assert.False(lm.popup_roomList.lb_rooms[2].gameObject.activeSelf);
-		Click(lm.popup_roomList.lb_rooms[1]);
+		lm.popup_roomList.lb_rooms[1].SendMessage("OnClick");
 		Assert.True(loaded);
 		Assert.Equal("d2", desert.s1.photonRoomName);
 		NoExceptions();
@@ -261,8 +260,12 @@ public class LobbyAndSingleMatchTests {
 		Engine.Step();
 		Assert.True(first == null);
 		Engine.Run(4.9f);
+		GameObject countDown = Object.FindObjectOfType<GameUiManager>().r.lb_countDown.gameObject;
+		Assert.False(countDown.activeSelf);
+		Engine.Run(0.2f);
+		Assert.True(countDown.activeSelf);
 		Assert.DoesNotContain(Object.FindObjectsOfType<Unit>(), x => x.isLocalPlayer);
-		Engine.Run(3.2f);
+		Engine.Run(3);
 		Unit p = sgm.localPlayer.GetComponent<Unit>();
 		Assert.True(p.isLocalPlayer && p.destoryable.isAlive);
 		Assert.Equal(100, p.destoryable.hp);

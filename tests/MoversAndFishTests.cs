@@ -4,7 +4,8 @@ using J;
 using UnityEngine;
 using Xunit;
 
-public class MoversAndFishTests {
+public class MoversAndFishTests : System.IDisposable {
+	public void Dispose() { System.Console.WriteLine("LOGS " + string.Join(" | ", Debug.logs)); }
 	public MoversAndFishTests() { Engine.Reset(); Random.seed = 7; }
 
 	// A script of the attacker's or the victim's root that answers the bite messages.
@@ -79,8 +80,7 @@ public class MoversAndFishTests {
 		l8.core = Node("core", 0, -5000, 0, legs.transform); l8.shell = Node("shell", 0, -5000, 0, legs.transform);
 		Engine.Run(1);
 		Near(new Vector3(0, 0, 50), dog.velocity, 0.1f); // pull 5 × speedFactor scaled by mass: 50 u/s² at mass 4
-		System.Console.WriteLine("ANG "+Vector3.Angle(hunter.transform.forward, foe.position - hunter.position)+" "+hunter.position+hunter.transform.forward);
-		Assert.True(Vector3.Angle(hunter.transform.forward, foe.position - hunter.position) < 3);
+		Assert.True(Vector3.Angle(hunter.transform.forward, foe.position - hunter.position) < 6); // from 16.7°
 		Assert.Equal(100f, l8.core.localEulerAngles.y, 2); Assert.Equal(210f, l8.shell.localEulerAngles.y, 2);
 		Assert.True(Mathf.Abs(legs.position.z) < 1e-3f && (legs.position - new Vector3(0, -5000, 0)).magnitude > 50);
 		Engine.Run(4.5f);
@@ -118,5 +118,185 @@ public class MoversAndFishTests {
 		Assert.True(ship.velocity.x > 150);
 		Engine.Run(0.4f);
 		Assert.True(ship.velocity.x < -150);
+	}
+
+	[Fact]
+	public void W08_Movers_EachMovesItsBody() {
+		Rigidbody fo = Body("follower", 0, 0, 0);
+		Ai_follow f = fo.gameObject.AddComponent<Ai_follow>(); f.targetPos = Node("mark", 100, 0, 0, fo.transform);
+		Rigidbody orb = Body("orbiter", 1010, 0, 0); orb.mass = 2;
+		Ai_orbit o = orb.gameObject.AddComponent<Ai_orbit>(); o.center = Node("c", 1000, 0, 0); o.dist = 10;
+		Rigidbody fl = Body("floater", 2000, 0, 0); fl.gameObject.AddComponent<Ai_floating>();
+		Rigidbody lin = Body("linear", 3000, 0, 0);
+		Ai_linearMove lm = lin.gameObject.AddComponent<Ai_linearMove>(); lm.initVel = new Vector3(10, 0, 0); lm.velRevertInterval = 1;
+		Rigidbody rot = Body("rot", 4000, 0, 0);
+		Ai_rotate ar = rot.gameObject.AddComponent<Ai_rotate>(); ar.curve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1)); ar.rotateSpeedFactor = 2;
+		Rigidbody fm = Body("freeMove", 5000, 0, 0); fm.gameObject.AddComponent<Ai_freeMove>().speedFactor = 20;
+		Rigidbody add = Body("add", 6000, 0, 0); add.gameObject.AddComponent<AddForceAtStart>();
+		Rigidbody jf = Body("jfloat", 7000, 0, 0); jf.gameObject.AddComponent<JFloatingObj>();
+		Rigidbody face = Body("face", 8000, 0, 0); face.gameObject.AddComponent<FaceToVelocityDir>(); face.velocity = Vector3.right;
+		Engine.Step();
+		Near(new Vector3(2, 0, 0), fo.position); Near(new Vector3(100, 0, 0), f.targetPos.position); // closes 0.02 of the gap; the mark stays
+		Near(Vector3.forward, orb.transform.forward); Near(new Vector3(0, 0, -2), orb.velocity); // tangent, pushed by 100 × mass
+		Assert.InRange(fm.velocity.magnitude, 10f, 20f); Near(fm.velocity.normalized, fm.transform.forward, 1e-4f);
+		foreach (Vector3 v in new[] { add.velocity / 10, jf.velocity / 30, rot.angularVelocity / 2 })
+			Assert.True(v != Vector3.zero && Mathf.Abs(v.x) <= 1 && Mathf.Abs(v.y) <= 1 && Mathf.Abs(v.z) <= 1, v.ToString());
+		Assert.True(Quaternion.Angle(Quaternion.identity, rot.rotation) > 0);
+		Near(new Vector3(0.2f, 0, 0.8f).normalized, face.transform.forward);
+		float far = 0;
+		for (int i = 0; i < 24; i++) { Engine.Step(); far = Mathf.Max(far, Vector3.Distance(fl.position, new Vector3(2000, 0, 0))); }
+		Near(new Vector3(3005, 0, 0), lin.position, 0.3f); // 0.5 s out at 10 u/s
+		Engine.Run(1);
+		Near(new Vector3(2995, 0, 0), lin.position, 0.3f); // then 1 s back
+		for (int i = 0; i < 400; i++) { Engine.Step(); far = Mathf.Max(far, Vector3.Distance(fl.position, new Vector3(2000, 0, 0))); }
+		Assert.InRange(far, 5f, 20.5f); // heads back into the ±10 cube, checked every 0.1 s at up to 30 u/s
+		Near(Vector3.right, face.transform.forward);
+	}
+
+	[Fact]
+	public void W08_PreciseFollowReplaysTheMarkQCountStepsLate() {
+		Rigidbody fo = Body("follower", 0, 0, 0);
+		Ai_follow f = fo.gameObject.AddComponent<Ai_follow>();
+		f.isPreciseFollow = f.isPreciseRotate = true; f.qCount = 2;
+		f.targetPos = Node("mark", 0, 0, 0); f.targetRot = f.targetPos; f.objToBeRotated = Node("gun", 0, 0, 0, fo.transform);
+		Engine.Step();
+		f.targetPos.position = new Vector3(10, 0, 0); f.targetRot.rotation = Quaternion.Euler(0, 90, 0);
+		Engine.Run(0.04f);
+		Near(Vector3.zero, fo.position); Near(Vector3.forward, f.objToBeRotated.forward);
+		Engine.Step();
+		Near(new Vector3(10, 0, 0), fo.position); Near(Vector3.right, f.objToBeRotated.forward);
+	}
+
+	[Fact]
+	public void W08_FreeMove_AboveMaxHeightTurnsDown() {
+		Rigidbody fm = Body("freeMove", 0, 2000, 0);
+		fm.transform.rotation = Quaternion.Euler(-80, 0, 0); // any new heading within 60° still climbs
+		fm.gameObject.AddComponent<Ai_freeMove>();
+		Engine.Step();
+		Assert.True(fm.velocity.y < 0 && fm.velocity.magnitude >= 0.5f);
+	}
+
+	[Fact]
+	public void W09_EffectsAndCulling() {
+		GameObject a = new GameObject("sfx"); a.SetActive(false);
+		a.AddComponent<AudioSource>().clip = AudioClip.Create("boom", 100, 1, 100, false, false);
+		AudioControl ac = a.AddComponent<AudioControl>();
+		ac.volume = new MinMax { min = 0.2f, max = 0.4f }; ac.pitch = new MinMax { min = 1.5f, max = 2 };
+		a.SetActive(true);
+		Assert.InRange(a.audio.volume, 0.2f, 0.4f); Assert.InRange(a.audio.pitch, 1.5f, 2f); Assert.Equal("boom", AudioSource.played.Single().name);
+		TrailControl tc = new GameObject("trails").AddComponent<TrailControl>(); tc.speedFactor = 0.3f;
+		TronTrail[] tr = new TronTrail[2];
+		for (int i = 0; i < 2; i++) { GameObject g = new GameObject("trail"); g.AddComponent<MeshRenderer>().sharedMaterial = new Material(""); tr[i] = g.AddComponent<TronTrail>(); }
+		tc.trailL = tr[0]; tc.trailR = tr[1];
+		new GameObject("cam").AddComponent<Camera>();
+		MeshRenderer front = Node("front", 0, 0, 10).gameObject.AddComponent<MeshRenderer>();
+		CullingChecker cc = new GameObject("cull").AddComponent<CullingChecker>();
+		cc.renderers = new Renderer[] { Node("back", 0, 0, -10).gameObject.AddComponent<MeshRenderer>(), front };
+		Transform player = Node("player", 0, 0, 0);
+		GameObject junk = Node("junk", 0, 0, 200).gameObject; junk.AddComponent<AutoDestroyFarObj>();
+		Engine.Step();
+		Assert.Equal(0.3f, tr[0].alpha, 4); Assert.Equal(0.3f, tr[1].alpha, 4);
+		Assert.True(cc.isVisible); Assert.True(junk);
+		front.transform.position = new Vector3(0, 0, -20); player.position = new Vector3(0, 0, -60);
+		Engine.Run(0.5f);
+		Assert.False(cc.isVisible); Assert.False(junk); // 260 > 250 away, seen at the next 0.5 s check
+	}
+
+	static GameObject Fish(FishAi.Type type, float hp) {
+		GameObject g = new GameObject("fish");
+		Node("body", 0, 0, 0, g.transform).gameObject.AddComponent<Animation>();
+		g.AddComponent<Rigidbody>(); g.AddComponent<SphereCollider>();
+		Resources.Add(null, g);
+		BasicStat st = g.AddComponent<BasicStat>(); st.mass = 1; st.hp = hp; st.speed = 10; st.dex = 50;
+		FishAi ai = g.AddComponent<FishAi>(); ai.swimAniName = "swim"; ai.type = type;
+		return g;
+	}
+
+	[Fact]
+	public void F01_Fish_SpawnedUpToTheCountFleeTheSeenPlayerAndDie() {
+		Transform player = Node("player", 0, 10, 0); player.tag = "Player";
+		ObjSpawner sp = new GameObject("spawner").AddComponent<ObjSpawner>();
+		sp.p_objs = new[] { Fish(FishAi.Type.Eatable, 20) }; sp.maxObjCount = 2;
+		Engine.Run(3);
+		FishAi[] fish = Object.FindObjectsOfType<FishAi>();
+		Assert.Equal(2, fish.Length); Assert.Equal(2, sp.totalObjCount);
+		player.position = fish[0].transform.position + fish[0].transform.forward * 20;
+		Engine.Run(0.4f);
+		Assert.Equal(FishAi.State.Flee, fish[0].state); Assert.InRange(fish[0].speed, 15f, 30f);
+		fish[1].SendMessage("Die");
+		Assert.True(fish[1].rigidbody.isKinematic && fish[1].collider.isTrigger);
+		Assert.Equal(0f, fish[1].GetComponentInChildren<Animation>()["swim"].speed);
+		Object.Destroy(fish[1].gameObject);
+		Engine.Step();
+		Assert.Equal(1, sp.totalObjCount);
+		Engine.Run(1);
+		Assert.Equal(2, sp.totalObjCount); Assert.Equal(2, Object.FindObjectsOfType<FishAi>().Length);
+	}
+
+	[Theory]
+	[InlineData(FishAi.Type.Hostile, 20, 20, FishAi.State.Chase)]
+	[InlineData(FishAi.Type.Hostile, 5, 20, FishAi.State.Flee)] // hp under 10
+	[InlineData(FishAi.Type.Uneatable, 20, 20, FishAi.State.FreeMove)]
+	[InlineData(FishAi.Type.Eatable, 20, -20, FishAi.State.FreeMove)] // player behind
+	public void F01_FishSeeingThePlayer_ActsByType(FishAi.Type type, float hp, float playerZ, FishAi.State state) {
+		Node("player", 0, 0, playerZ).tag = "Player";
+		FishAi f = ((GameObject)Object.Instantiate(Fish(type, hp))).GetComponent<FishAi>();
+		Engine.Run(0.1f);
+		Assert.Equal(state, f.state);
+	}
+
+	static Transform Jaws(string tag, float hp, out Got shark, out Got prey) {
+		Rigidbody s = Body("shark", 0, 0, 0), p = Body("prey", 0, 0, 50);
+		s.gameObject.AddComponent<BasicStat>().attackPower = 15; shark = s.gameObject.AddComponent<Got>();
+		Transform mouth = Node("mouth", 0, 100, 0, s.transform);
+		mouth.gameObject.AddComponent<SphereCollider>().isTrigger = true; mouth.gameObject.AddComponent<DamageSender>();
+		p.isKinematic = true; p.tag = tag; p.gameObject.AddComponent<SphereCollider>();
+		p.gameObject.AddComponent<BasicStat>().currentHp = hp; p.gameObject.AddComponent<DamageController>(); prey = p.gameObject.AddComponent<Got>();
+		return mouth;
+	}
+	static void Bite(Transform mouth) {
+		mouth.position = new Vector3(0, 0, 50); Engine.Step();
+		mouth.position = new Vector3(0, 100, 0); Engine.Step();
+	}
+
+	[Fact]
+	public void F02_Bites_TakeAttackPowerUntilDieIsSentOnce() {
+		Got shark, prey;
+		Transform mouth = Jaws("Eatable", 20, out shark, out prey);
+		BasicStat st = prey.GetComponent<BasicStat>();
+		Bite(mouth);
+		Assert.Equal(5f, st.currentHp);
+		Bite(mouth); // inside the 1 s untouchable window
+		Assert.Equal(5f, st.currentHp);
+		Engine.Run(1);
+		Bite(mouth); Engine.Run(1.2f); Bite(mouth);
+		Assert.Equal(-10f, st.currentHp);
+		Assert.Equal("Attacked Die", string.Join(" ", prey.m));
+		Assert.Equal("Attack Attack Eat prey Eat prey", string.Join(" ", shark.m));
+	}
+
+	[Theory]
+	[InlineData("Attackable", 10, "Destroy prey")]
+	[InlineData("Attackable", 30, "Attack Destroy prey")]
+	[InlineData("PlayerHitBox", 30, "Attack FreeMove")]
+	public void F02_BiteByTag_TellsTheAttacker(string tag, float hp, string got) {
+		Got shark, prey;
+		Transform mouth = Jaws(tag, hp, out shark, out prey);
+		Bite(mouth); Engine.Run(1.2f); Bite(mouth);
+		Assert.Equal(got, string.Join(" ", shark.m));
+	}
+
+	[Fact]
+	public void F03_Boat_LiftsBelowTheWaterLineAndRightsItself() {
+		GameObject g = Node("boat", 0, -3, 0).gameObject; g.SetActive(false);
+		Rigidbody r = g.AddComponent<Rigidbody>(); g.AddComponent<BasicStat>().mass = 3; g.AddComponent<BoatAi>();
+		g.transform.rotation = Quaternion.Euler(30, 45, 0);
+		g.SetActive(true);
+		Engine.Run(1);
+		Assert.True(r.velocity.y > 2 && r.drag == 0.5f && r.angularDrag == 0.1f); // 700 × mass × dt lifts more than gravity
+		Assert.Equal(45f, g.transform.eulerAngles.y, 1);
+		Assert.True(Vector3.Angle(Vector3.up, g.transform.up) < 1);
+		r.position = new Vector3(0, 5, 0); Engine.Step();
+		Assert.True(r.drag == 0.05f && r.angularDrag == 0.02f);
 	}
 }

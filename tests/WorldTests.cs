@@ -81,13 +81,14 @@ public class WorldTests {
 	static PortableWeapon Weapon(string name, PortableWeapon.Type type, int shots) {
 		GameObject g = Prefab("CS/items/" + name, name);
 		PortableWeapon w = g.AddComponent<PortableWeapon>();
-		w.s.name = name; w.type = type; w.pow = 5; w.shotQuantity = w.maxShotQuantity = shots; w.shotInterval = 0.2f;
+		w.s.name = name; w.type = type; w.pow = 5; w.meleeRange = 3; w.shotQuantity = w.maxShotQuantity = shots; w.shotInterval = 0.2f;
 		w.root_fire = g.transform; w.p_bullet = Prefab(null, "bullet"); w.p_bullet.AddComponent<Bullet>();
 		return w;
 	}
 
 	// A red AI soldier (root layer 11) on a 20×20 graph over flat ground; its weapon is picked from the five listed.
 	static JCharacter Soldier(params PortableWeapon[] ws) {
+		Random.seed = 7;
 		new GameObject("graph").AddComponent<AstarPath>().size = new Vector2(20, 20);
 		GameObject ground = new GameObject("ground"); ground.transform.position = Vector3.down * 0.5f;
 		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
@@ -107,7 +108,7 @@ public class WorldTests {
 	}
 
 	[Fact]
-	public void C23_SoldierAi_WandersThenShootsTheClosestEnemy() {
+	public void C23_SoldierAi_WandersTargetsTheClosestAndShootsEnemies() {
 		Match();
 		PortableWeapon gun = Weapon("gun", PortableWeapon.Type.Gun, 100);
 		JCharacter c = Soldier(gun, gun, gun, gun, gun);
@@ -118,9 +119,9 @@ public class WorldTests {
 		DestroyableHuman far = Human(new Vector3(0, 0, -12), 8), near = Human(new Vector3(6, 0, 0), 8);
 		Engine.Run(1.1f);
 		Assert.Same(near, ai.target);
-		Engine.Run(15);
-		Assert.Equal("gun", c.currentWeapon.s.name);
-		Assert.True(near.hp < 100);
+		Engine.Run(25);
+		Assert.True(near.hp <= 0 && far.hp <= 0);
+		Assert.False(ai.target);
 		Assert.DoesNotContain(Debug.logs, l => l.Contains("Exception"));
 	}
 
@@ -131,7 +132,7 @@ public class WorldTests {
 		JCharacter c = Soldier(knife, knife, knife, knife, knife);
 		DestroyableHuman h = Human(new Vector3(1.8f, 0, 0), 10);
 		c.GetComponentInChildren<J.Detector>().detectedObjs.Add(h.gameObject);
-		for (int i = 0; i < 30; i++) { Engine.Run(1); System.Console.WriteLine("DBG " + Time.time + " " + c.transform.position + " fw " + c.transform.forward + " hp " + h.hp + " t " + (c.GetComponent<SoldierAi>().target ? "y" : "n")); }
+		Engine.Run(30);
 		Assert.Same(h, c.GetComponent<SoldierAi>().target);
 		Assert.True(h.hp < 100);
 	}

@@ -214,7 +214,7 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 				if (sp) sp.StartCoroutine("IEnum_follow", explosion.transform);
 				
 				
-				if (sgm != null) {
+				if (sgm != null && unit.isLocalPlayer) {
 					sgm.ActionOnPlayerDestroyed();
 				}				
 				

@@ -23,9 +23,9 @@ namespace J {
 			return GetColorString(team, "<Lv." + lv + "> " + name);
 		}
 
-		/// <summary>90 gives "01 : 30"; a negative time gives "00 : 00".</summary>
+		/// <summary>90 gives "01 : 30"; a part second counts as a whole one, so only 0 or less gives "00 : 00".</summary>
 		public static string GetMinuteAndSecond(float seconds) {
-			int t = Mathf.Max(0, (int)seconds);
+			int t = Mathf.Max(0, Mathf.CeilToInt(seconds));
 			return (t / 60).ToString("00") + " : " + (t % 60).ToString("00");
 		}
 	}

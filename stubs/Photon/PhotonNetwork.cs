@@ -176,7 +176,7 @@ public static class PhotonNetwork
 	{
 		if (!targetGo) { Debug.LogError("Failed to 'network-remove' GameObject because it's null."); return; }
 		PhotonView v = targetGo.GetComponent<PhotonView>();
-		if (v && !v.isMine && !isMasterClient) { Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient: " + targetGo.name); return; }
+		if (v && room != null && !v.isMine && !isMasterClient) { Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient: " + targetGo.name); return; }
 		instantiated.Remove(targetGo);
 		UnityEngine.Object.Destroy(targetGo);
 	}

@@ -146,7 +146,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) {
-			var m = Engine.Find(GetType(), methodName, value == null ? new object[0] : new[] { value });
+			var m = Engine.Find(GetType(), methodName, value == null ? new object[0] : new[] { value }) ?? Engine.Find(GetType(), methodName, new[] { value });
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Engine.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
 		}
