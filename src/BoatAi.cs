@@ -38,7 +38,7 @@ public class BoatAi : MonoBehaviour
 
 	}
 
-	void Died()
+	void Die()
 	{
 	}
 }

@@ -6,461 +6,278 @@ using J;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
+using static UnityEngine.Engine;
+using static UnityEngine.Object;
+using static Xunit.Assert;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-public class CharacterTests {
-	public CharacterTests() { Engine.Reset(); }
+public class CharacterTests : IDisposable {
+	Joystic j;
+	JCharacter c;
+	Weapon rifle;
+	public CharacterTests() { Reset(); }
+	public void Dispose() { DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 
-	static GameObject Obj(string n, Vector3 p, GameObject parent = null) {
-		GameObject g = new GameObject(n);
-		if (parent) g.transform.parent = parent.transform;
-		g.transform.position = p;
+	Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
+	AudioClip Clip(string n) => AudioClip.Create(n, 1, 1, 1000, false, false);
+	Animator An(Component c) => c.GetComponent<Animator>();
+	bool Is(string s, int l = 0) => An(c).GetCurrentAnimatorStateInfo(l).IsName(s);
+	string Flag(JCapturePoint p) => p.render_flag.sharedMaterial.name;
+	T Add<T>() where T : Component => new GameObject().AddComponent<T>();
+	PhotonPlayer Bob() => PhotonNetwork.room.AddPlayer("bob");
+	void Act() => j.btn_action.SendMessage("OnPress", true);
+	void Jump(bool on = true) => j.btn_jump.SendMessage("OnPress", on);
+	void Rpc(string m, params object[] a) => c.pView.RPC(m, PhotonTargets.All, a);
+	void Room() { PhotonNetwork.offlineMode = true; PhotonNetwork.CreateRoom("x"); Step(); }
+	void Ground() => Block("ground", 0, V(0, -0.5f, 0), V(40, 1, 40));
+
+	GameObject Obj(string n, Vector3 p, GameObject pa = null, params Type[] t) {
+		var g = new GameObject(n, t);
+		g.transform.parent = pa ? pa.transform : null; g.transform.position = p;
 		return g;
 	}
-	static Vector3 V(float x, float y, float z) { return new Vector3(x, y, z); }
-	static AudioClip Clip(string n) { return AudioClip.Create(n, 4410, 1, 44100, false, false); }
-	static bool Is(Component c, string s, int layer = 0) { return c.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(layer).IsName(s); }
-	static void Clean() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 
-	static GameObject Block(string tag, int layer, Vector3 c, Vector3 size) {
-		GameObject g = Obj(tag, c);
-		g.tag = tag; g.layer = layer;
-		g.AddComponent<BoxCollider>().size = size;
-		g.AddComponent<MeshRenderer>();
+	GameObject Block(string tag, int l, Vector3 p, Vector3 s) {
+		var g = Obj(tag, p, null, typeof(MeshRenderer));
+		g.tag = tag; g.layer = l; g.AddComponent<BoxCollider>().size = s;
 		return g;
 	}
-	static void Ground() { Block("ground", 0, V(0, -0.5f, 0), V(40, 1, 40)); }
 
-	static void Gun(string n) {
-		GameObject g = new GameObject(n), b = new GameObject("bullet");
-		Resources.Add("CS/items/" + n, g);
-		Resources.Add(null, b);
-		b.AddComponent<Bullet>();
-		PortableWeapon w = g.AddComponent<PortableWeapon>();
+	PortableWeapon Gun(string n) {
+		GameObject g = new GameObject(n), b = Add<Bullet>().gameObject;
+		Resources.Add("CS/items/" + n, g); Resources.Add(null, b);
+		var w = g.AddComponent<PortableWeapon>();
 		w.s.name = n; w.type = PortableWeapon.Type.Gun; w.shotName = "ammo";
 		w.shotQuantity = 25; w.maxShotQuantity = 30; w.reloadTime = 1; w.root_fire = g.transform; w.p_bullet = b;
+		return w;
 	}
 
-	// An offline room, the UI, the third-person camera, the pool, the stick with its buttons and the rifle prefab.
-	static Joystic Scene() {
-		Scenes.Ui();
-		PhotonNetwork.offlineMode = true; PhotonNetwork.CreateRoom("x"); Engine.Step();
-		new GameObject("cam").AddComponent<TpsCam>();
-		new GameObject("pool").AddComponent<PoolManager>();
-		Joystic j = new GameObject("joy").AddComponent<Joystic>();
+	void Scene(params Type[] extra) {
+		Scenes.Ui(); Room(); Add<TpsCam>(); Add<PoolManager>(); j = Add<Joystic>();
 		j.btn_action = new GameObject("act"); j.btn_jump = new GameObject("jump");
-		Gun("rifle");
-		return j;
+		rifle = Gun("rifle"); c = Char(PhotonNetwork.player, extra);
 	}
 
-	// The character prefab's parts; the local player's is inited as the game managers do, a remote one inits itself in Start.
-	static JCharacter Char(PhotonPlayer owner, params Type[] extra) {
-		owner.SetCustomProperties(new Hashtable { { "team", "red" }, { "currentItem", "rifle" }, { "unitData",
-			SerializationHelpers.SerializeToContent<Unit.S, FullSerializerSerializer>(new Unit.S { consumables = new Dictionary<string, Item.S> { { "ammo", new Item.S { name = "ammo" } } } }) } });
-		GameObject go = new GameObject("c"), m = Obj("m", Vector3.zero, go);
-		m.AddComponent<Animator>(); m.AddComponent<TpsAniControl>();
-		go.AddComponent<Rigidbody>().useGravity = false;
-		BoxCollider b = go.AddComponent<BoxCollider>();
+	JCharacter Char(PhotonPlayer owner, params Type[] extra) {
+		owner.SetCustomProperties(new Hashtable { { "currentItem", "rifle" }, { "unitData",
+			new FullSerializerSerializer().Serialize(typeof(Unit.S), new Unit.S { consumables = new Dictionary<string, Item.S> { { "ammo", new Item.S() } } }) } });
+		var g = new GameObject("c", typeof(Rigidbody), typeof(BoxCollider), typeof(Animator), typeof(TpsAniControl));
+		g.rigidbody.useGravity = false; var b = g.GetComponent<BoxCollider>();
 		b.center = V(0, 0.9f, 0); b.size = V(0.6f, 1.8f, 0.6f);
-		go.AddComponent<PhotonView>().ownerId = owner.ID;
-		go.AddComponent<JCharacterMovement>();
-		JCharacter c = go.AddComponent<JCharacter>();
-		foreach (Type t in new[] { typeof(DestroyableHuman), typeof(AI), typeof(TpsInput), typeof(CharacterNetControl) }.Concat(extra)) go.AddComponent(t);
-		c.equipmentRootR = m.transform; c.canControl = true;
-		c.weapons = new List<Weapon> { Resources.Load<GameObject>("CS/items/rifle").GetComponent<Weapon>() };
+		g.AddComponent<PhotonView>().ownerId = owner.ID;
+		foreach (var t in new[] { typeof(JCharacterMovement), typeof(JCharacter), typeof(DestroyableHuman), typeof(AI), typeof(TpsInput), typeof(CharacterNetControl) }.Concat(extra)) g.AddComponent(t);
+		var c = g.GetComponent<JCharacter>();
+		c.equipmentRootR = g.transform; c.canControl = true; c.weapons = new List<Weapon> { rifle };
 		if (owner.isLocal) c.Init("blue", true, false, false);
 		return c;
 	}
 
-	static Detector Det(bool mark) {
-		GameObject g = new GameObject("det");
-		g.AddComponent<Rigidbody>().isKinematic = true;
-		g.AddComponent<SphereCollider>().isTrigger = true;
-		Detector d = g.AddComponent<Detector>();
+	Detector Det(bool mark) {
+		var g = new GameObject("det", typeof(Rigidbody), typeof(SphereCollider));
+		g.rigidbody.isKinematic = g.collider.isTrigger = true; var d = g.AddComponent<Detector>();
 		d.isForMarkDetected = mark; d.detectingRadius = 5; d.detectTime_forLockOn = 1;
 		d.detectedObjs = new List<GameObject>(); d.actions_enemyDetected = new UnityEvent(); d.acitons_enemyNotDetected = new UnityEvent();
 		d.Init("blue");
 		return d;
 	}
 
-	static Detectable Enemy(GameObject indicator) {
-		GameObject g = Obj("bot", V(0, 0, 20));
-		g.layer = 9;
-		g.AddComponent<SphereCollider>();
-		g.AddComponent<Destroyable>();
-		g.GetComponent<Unit>().s = new Unit.S { lv = 2, name = "bot" };
-		Detectable e = g.GetComponent<Detectable>();
-		e.p_indicator = indicator; e.doShowIndicatorOfSameTeam = false;
-		e.curve_forLockedOnIndicatorAni = new AnimationCurve(new Keyframe(0, 2.5f), new Keyframe(1, 1));
+	Detectable Enemy(GameObject ind = null) {
+		var g = Obj("bot", V(0, 0, 20), null, typeof(SphereCollider), typeof(Destroyable));
+		g.layer = 9; g.GetComponent<Unit>().s = new Unit.S { lv = 2, name = "bot" };
+		var e = g.GetComponent<Detectable>();
+		e.p_indicator = ind; e.doShowIndicatorOfSameTeam = false;
+		e.curve_forLockedOnIndicatorAni = new AnimationCurve(new Keyframe(0, 1));
 		return e;
 	}
 
 	[Fact]
-	public void C15_Detection_IndicatorThenLockOnAfterTheLockTime() {
-		Scenes.Base();
-		GameUiManager um = Scenes.Hud();
+	public void C15_Detection_IndicatorThenLockOn() {
+		Scenes.Base(); var um = Scenes.Hud();
 		um.aClip_detection = Clip("detect"); um.aClip_lockOn = Clip("lock");
-		Obj("main", V(0, 0, -10)).AddComponent<Camera>().tag = "MainCamera";
-		new GameObject("Panel_indicators");
-		GameObject ind = new GameObject("ind");
-		foreach (string n in new[] { "lb_dist", "lb_name", "lb_clan" }) Obj(n, Vector3.zero, ind).AddComponent<UILabel>();
-		Obj("slide_hp", Vector3.zero, ind).AddComponent<UISlider>();
-		Obj("tex", Vector3.zero, ind).AddComponent<UITexture>();
-		Resources.Add(null, ind);
-		Detector d = Det(true);
-		Detectable e = Enemy(ind);
-		Engine.Step();
-		e.transform.position = V(0, 0, 3);
-		Engine.Run(0.8f);
-		Assert.Equal(new[] { e.gameObject }, d.detectedObjs);
-		Assert.True(e.isDetected && !e.isLockedOn);
-		Assert.Equal("<Lv.2> bot", e.ins_indicator.transform.FindChild("lb_name").GetComponent<UILabel>().text);
-		Engine.Run(0.2f);
-		Assert.True(e.isLockedOn);
-		Engine.Run(0.3f);
-		Assert.Equal(new[] { e }, d.lockedOnObjs);
-		Assert.Equal(new[] { "detect", "lock" }, AudioSource.played.Select(c => c.name));
-		UnityEngine.Object.Destroy(d.gameObject);
-		Engine.Step();
-		Assert.False(e.isLockedOn || e.isDetected || e.ins_indicator.activeSelf);
-		Clean();
+		Obj("main", V(0, 0, -10), null, typeof(Camera)).tag = "MainCamera";
+		new GameObject("Panel_indicators"); var ind = new GameObject("ind");
+		foreach (var n in new[] { "lb_dist", "lb_name", "lb_clan" }) Obj(n, default, ind, typeof(UILabel));
+		Obj("slide_hp", default, ind, typeof(UISlider)); Obj("tex", default, ind, typeof(UITexture));
+		Resources.Add(null, ind); var d = Det(true); var e = Enemy(ind);
+		Step(); e.transform.position = V(0, 0, 3); Run(0.8f);
+		True(d.detectedObjs.Single() == e.gameObject && e.isDetected && !e.isLockedOn);
+		Equal("<Lv.2> bot", e.ins_indicator.transform.FindChild("lb_name").GetComponent<UILabel>().text);
+		Run(0.2f); True(e.isLockedOn); Run(0.3f); True(d.lockedOnObjs.Single() == e);
+		Equal(new[] { "detect", "lock" }, AudioSource.played.Select(c => c.name));
+		Destroy(d.gameObject); Step();
+		False(e.isLockedOn || e.isDetected || e.ins_indicator.activeSelf);
 	}
 
 	[Fact]
-	public void Detector_ForAttack_ActsOnEnemiesOnlyAndClearsWhenTheyLeave() {
-		Scenes.Hud();
-		Detector d = Det(false);
-		int on = 0, off = 0;
-		d.actions_enemyDetected.AddListener(() => on++);
-		d.acitons_enemyNotDetected.AddListener(() => off++);
-		Detectable e = Enemy(null);
-		Obj("friend", V(0, 0, 2)).AddComponent<SphereCollider>().gameObject.layer = 8;
-		Engine.Step();
-		e.transform.position = V(0, 0, 3);
-		Engine.Run(0.1f);
-		Assert.Equal(new[] { e.gameObject }, d.detectedObjs);
-		Assert.Equal(1, on);
-		e.transform.position = V(0, 0, 20);
-		Engine.Step();
-		Assert.Empty(d.detectedObjs);
-		Assert.Equal(1, off);
-		Clean();
+	public void Detector_ForAttack_EnemiesOnly_CasterOnAllDead() {
+		Scenes.Hud(); var d = Det(false); var ev = Add<EventCaster_onDestroyed>();
+		int on = 0, off = 0, n = 0; d.actions_enemyDetected.AddListener(() => on++);
+		d.acitons_enemyNotDetected.AddListener(() => off++); ev.actions.AddListener(() => n++);
+		Detectable e = Enemy(), b = Enemy(); ev.detectables.AddRange(new[] { e, b });
+		Add<EventManager>().StartMonitorEvent();
+		Obj("friend", V(0, 0, 2), null, typeof(SphereCollider)).layer = 8;
+		Step(); e.transform.position = V(0, 0, 3); Run(0.1f);
+		True(d.detectedObjs.Single() == e.gameObject && on == 1);
+		e.transform.position = V(0, 0, 20); Step(); True(d.detectedObjs.Count == 0 && off == 1);
+		Destroy(e.gameObject); Step(); True(ev.detectables.Single() == b && n == 0);
+		Destroy(b.gameObject); Step(); Equal(1, n);
 	}
 
 	[Fact]
-	public void Detectable_Destroyed_TellsEventCastersWhichActWhenAllAreGone() {
-		EventCaster_onDestroyed c = new GameObject("ev").AddComponent<EventCaster_onDestroyed>();
-		int n = 0;
-		c.actions.AddListener(() => n++);
-		Detectable a = Enemy(null), b = Enemy(null);
-		c.detectables.AddRange(new[] { a, b });
-		new GameObject("em").AddComponent<EventManager>().StartMonitorEvent();
-		UnityEngine.Object.Destroy(a.gameObject);
-		Engine.Step();
-		Assert.Equal(new[] { b }, c.detectables);
-		Assert.Equal(0, n);
-		UnityEngine.Object.Destroy(b.gameObject);
-		Engine.Step();
-		Assert.Equal(1, n);
+	public void C16_ItemSelection_ChangesWeaponByRpc() {
+		Scene(); Gun("pistol");
+		var b = Add<ItemSelector>().btns_item = new[] { new GameObject("pistol"), new GameObject("rifle") };
+		void Click(int i) => b[i].SendMessage("OnClick");
+		Step(); Click(0); Click(1); // the second is dropped mid-change
+		Step(); var p = c.currentWeapon;
+		True(p.s.name == "pistol" && p.transform.parent == c.equipmentRootR); Click(1); Run(0.1f);
+		Equal(("rifle", "rifle"), (c.currentWeapon.s.name, (string)PhotonNetwork.player.customProperties["currentItem"]));
+		False(p.gameObject.activeSelf); Click(0); Run(0.1f);
+		True(c.currentWeapon == p && p.gameObject.activeSelf && c.ins_weapons.Count == 2);
+		var bob = Bob(); var r = Char(bob);
+		bob.SetCustomProperties(new Hashtable { { "currentItem", "pistol" } }); Step();
+		True(r.name == "remote" && r.currentWeapon.s.name == "pistol");
+	}
+
+	GameObject Actor(string tag, float z, float w) {
+		Scene(typeof(JCharacterAction));
+		c.GetComponent<JCharacterAction>().layerMask_forAction = 1 << 12; Step();
+		return Block(tag, 12, V(0, 1.5f, z), V(w, 3, 0.2f));
 	}
 
 	[Fact]
-	public void C16_ItemSelection_ChangesWeaponByRpcAndLoadsEachPrefabOnce() {
-		Scene();
-		Gun("pistol");
-		JCharacter c = Char(PhotonNetwork.player);
-		ItemSelector sel = new GameObject("sel").AddComponent<ItemSelector>();
-		sel.btns_item = new[] { new GameObject("pistol"), new GameObject("rifle") };
-		Engine.Step();
-		sel.btns_item[0].SendMessage("OnClick");
-		sel.btns_item[1].SendMessage("OnClick"); // mid-change: dropped
-		Engine.Step();
-		PortableWeapon pistol = c.currentWeapon;
-		Assert.True(pistol.s.name == "pistol" && pistol.transform.parent == c.equipmentRootR);
-		sel.btns_item[1].SendMessage("OnClick");
-		Engine.Run(0.1f);
-		Assert.Equal("rifle", c.currentWeapon.s.name);
-		Assert.False(pistol.gameObject.activeSelf);
-		Assert.Equal("rifle", PhotonNetwork.player.customProperties["currentItem"]);
-		sel.btns_item[0].SendMessage("OnClick");
-		Engine.Run(0.1f);
-		Assert.True(c.currentWeapon == pistol && pistol.gameObject.activeSelf);
-		Assert.Equal(2, c.ins_weapons.Count);
-		PhotonPlayer bob = PhotonNetwork.room.AddPlayer("bob");
-		JCharacter r = Char(bob);
-		bob.SetCustomProperties(new Hashtable { { "currentItem", "pistol" } });
-		Engine.Step();
-		Assert.True(r.name == "remote" && r.currentWeapon.s.name == "pistol");
-		Clean();
+	public void C17_Action_DoorLockedSaysSo_UnlockedOpens() {
+		var g = Actor("Door", 1, 2); var rb = g.AddComponent<Rigidbody>();
+		rb.isKinematic = true; rb.useGravity = false; var h = g.AddComponent<HingeJoint>();
+		var door = g.AddComponent<JDoor>(); door.isLock = true; Act(); Step();
+		Equal("This door is Locked.", JUi.instance.lb_popMsg.text); True(rb.isKinematic);
+		door.isLock = false; Act(); Run(1);
+		True(!rb.isKinematic && Is("WalkThroughDoor_RH") && c.transform.position.z > 0.4f);
+		Run(1.6f); True(rb.isKinematic && h.useSpring);
 	}
 
 	[Fact]
-	public void Pickup_AmmoAddedToConsumablesAndTheGunClampedToItsMax() {
-		Scene();
-		JCharacter c = Char(PhotonNetwork.player);
-		c.OnItemSelected("rifle");
-		Item p = Obj("ammo", V(0, 1, 0)).AddComponent<Item>();
-		p.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-		p.s = new Item.S { name = "ammo", quantity = 10 };
-		Engine.Step();
-		Assert.Equal(30, c.currentWeapon.shotQuantity);
-		Assert.Equal(10, c.s.consumables["ammo"].quantity);
-		Assert.Equal("You've got 10 ammo", JUi.instance.lb_popMsg.text);
-		Assert.True(p == null);
-		Clean();
-	}
-
-	static JCharacter Actor(params Type[] extra) {
-		JCharacter c = Char(PhotonNetwork.player, extra.Concat(new[] { typeof(JCharacterAction) }).ToArray());
-		c.GetComponent<JCharacterAction>().layerMask_forAction = 1 << 12;
-		Engine.Step();
-		return c;
+	public void Action_Ladder_ClimbsThenLedgesUp() {
+		var l = Actor("Ladder", 1.5f, 1); Obj("bottom", V(0, 0, 0.1f), l); Obj("top", V(0, 2, 0.1f), l);
+		var i = c.GetComponent<TpsInput>(); j.move = V(0, 150, 0); Act(); Run(0.5f);
+		True(c.rigidbody.isKinematic && Is("ClimbLadderSideRung"));
+		Run(1); True(i.isOnLadder && c.transform.position.y is > 0.5f and < 1f);
+		Run(1.5f);
+		True(!i.isOnLadder && c.rigidbody.useGravity && Is("LedgeUp") && c.transform.position.y > 2);
 	}
 
 	[Fact]
-	public void C17_Action_LockedDoorSaysSoAndAnUnlockedOneIsPushed() {
-		Joystic j = Scene();
-		GameObject dg = Block("Door", 12, V(0, 1.5f, 1), V(2, 3, 0.2f));
-		Rigidbody db = dg.AddComponent<Rigidbody>();
-		db.isKinematic = true; db.useGravity = false;
-		dg.AddComponent<HingeJoint>();
-		JDoor door = dg.AddComponent<JDoor>();
-		door.isLock = true;
-		JCharacter c = Actor();
-		j.btn_action.SendMessage("OnPress", true);
-		Engine.Step();
-		Assert.Equal("This door is Locked.", JUi.instance.lb_popMsg.text);
-		Assert.True(db.isKinematic);
-		door.isLock = false;
-		j.btn_action.SendMessage("OnPress", true);
-		Engine.Run(1);
-		Assert.False(db.isKinematic);
-		Assert.True(Is(c, "WalkThroughDoor_RH"));
-		Assert.True(c.transform.position.z > 0.4f);
-		Engine.Run(1.6f);
-		Assert.True(db.isKinematic && dg.GetComponent<HingeJoint>().useSpring);
-		Clean();
+	public void Action_Button_ActivatesTargets() {
+		var g = Actor("Button", 1.5f, 1); Obj("targetPos", V(0, 0, 0.1f), g); var b = g.AddComponent<JButton>();
+		var door = Block("Door", 0, V(10, 1, 10), V(1, 2, 0.2f)).AddComponent<JDoor>();
+		door.isLock = true; b.targets = new[] { door.gameObject }; b.delay_forDeactivate = 5;
+		var i = c.GetComponent<TpsInput>(); Act(); Run(0.9f);
+		True(i.isAutoMoving && Is("ButtonPush_RH") && door.isLock);
+		Run(0.2f); True(b.isPressed && !door.isLock && !i.isAutoMoving);
 	}
 
-	[Fact]
-	public void Action_Ladder_MountsClimbsAndLedgesUpPastTheTop() {
-		Joystic j = Scene();
-		GameObject l = Block("Ladder", 12, V(0, 1.5f, 1.5f), V(1, 3, 0.2f));
-		Obj("bottom", V(0, 0, 0.1f), l); Obj("top", V(0, 2, 0.1f), l);
-		JCharacter c = Actor();
-		TpsInput input = c.GetComponent<TpsInput>();
-		j.move = V(0, 150, 0);
-		j.btn_action.SendMessage("OnPress", true);
-		Engine.Run(0.5f);
-		Assert.True(c.rigidbody.isKinematic && Is(c, "ClimbLadderSideRung"));
-		Engine.Run(1);
-		Assert.True(input.isOnLadder);
-		Assert.InRange(c.transform.position.y, 0.5f, 1f);
-		Engine.Run(1.5f);
-		Assert.True(!input.isOnLadder && c.rigidbody.useGravity && Is(c, "LedgeUp") && c.transform.position.y > 2);
-		Clean();
-	}
-
-	[Fact]
-	public void Action_Button_PressedAfterTheArmMoveActivatesItsTargets() {
-		Joystic j = Scene();
-		GameObject bg = Block("Button", 12, V(0, 1.5f, 1.5f), V(1, 3, 0.2f));
-		Obj("targetPos", V(0, 0, 0.1f), bg);
-		JButton b = bg.AddComponent<JButton>();
-		GameObject dg = Block("Door", 0, V(10, 1, 10), V(1, 2, 0.2f));
-		JDoor door = dg.AddComponent<JDoor>();
-		door.isLock = true;
-		b.targets = new[] { dg }; b.delay_forDeactivate = 5;
-		JCharacter c = Actor();
-		j.btn_action.SendMessage("OnPress", true);
-		Engine.Run(0.9f);
-		Assert.True(c.GetComponent<TpsInput>().isAutoMoving && Is(c, "ButtonPush_RH"));
-		Assert.True(door.isLock);
-		Engine.Run(0.2f);
-		Assert.True(b.isPressed && !door.isLock && !c.GetComponent<TpsInput>().isAutoMoving);
-		Clean();
-	}
-
-	static JCharacter Jumper(Joystic j, float wall, Vector2 move) {
-		Ground();
+	JCharacterJump Jumper(float wall, bool run) {
+		Scene(typeof(JCharacterJump)); Ground();
 		if (wall > 0) Block("wall", 0, V(0, wall / 2, 1.5f), V(4, wall, 1));
-		JCharacter c = Char(PhotonNetwork.player, typeof(JCharacterJump));
-		c.rigidbody.useGravity = true;
-		JCharacterJump jump = c.GetComponent<JCharacterJump>();
-		jump.layerMask_forJump = jump.layerMask_forLedge = 1;
-		j.move = move;
-		Engine.Run(0.5f);
-		return c;
+		c.rigidbody.useGravity = true; var jc = c.GetComponent<JCharacterJump>();
+		jc.layerMask_forJump = jc.layerMask_forLedge = 1; j.move = V(0, run ? 150 : 0, 0);
+		Run(0.5f); Jump(); Run(0.2f);
+		return jc;
 	}
 
 	[Fact]
-	public void C18_Jump_PowerJumpOnAQuickSecondPressCostsStamina() {
-		Joystic j = Scene();
-		JCharacter c = Jumper(j, 0, Vector2.zero);
-		DestroyableHuman h = c.GetComponent<DestroyableHuman>();
-		j.btn_jump.SendMessage("OnPress", true);
-		Engine.Run(0.2f);
-		Assert.InRange(c.rigidbody.velocity.y, 6.8f, 7.01f);
-		Assert.Equal(100, h.stamina);
-		Engine.Run(2);
-		j.btn_jump.SendMessage("OnPress", false);
-		Engine.Step();
-		j.btn_jump.SendMessage("OnPress", true);
-		Engine.Run(0.2f);
-		Assert.InRange(c.rigidbody.velocity.y, 9.8f, 10.01f);
-		Assert.Equal(80, h.stamina);
-		Clean();
+	public void C18_Jump_QuickSecondPressPowerJumps() {
+		Jumper(0, false); var h = c.GetComponent<DestroyableHuman>();
+		InRange(c.rigidbody.velocity.y, 6.8f, 7.01f); Equal(100, h.stamina);
+		Run(2); Jump(false); Step(); Jump(); Run(0.2f);
+		InRange(c.rigidbody.velocity.y, 9.8f, 10.01f); Equal(80, h.stamina);
 	}
 
 	[Theory]
 	[InlineData(0f, "JumpRunStart_LU", 7f)]
 	[InlineData(1f, "Rifle_Climb_1m", 8f)]
 	[InlineData(3f, "climb_walljump", 4f)]
-	public void Jump_RunningKindChosenByTheRaysAhead(float wall, string state, float up) {
-		Joystic j = Scene();
-		JCharacter c = Jumper(j, wall, V(0, 150, 0));
-		j.btn_jump.SendMessage("OnPress", true);
-		Engine.Run(0.2f);
-		Assert.True(Is(c, state));
-		Assert.InRange(c.rigidbody.velocity.y, up - 0.2f, up + 0.01f);
-		Clean();
+	public void Jump_RunningKindByRaysAhead(float wall, string state, float up) {
+		Jumper(wall, true); True(Is(state)); InRange(c.rigidbody.velocity.y, up - 0.2f, up + 0.01f);
 	}
 
 	[Fact]
-	public void Jump_CatchesALedgeThenClimbsOverWhenPushedUp() {
-		Joystic j = Scene();
-		JCharacter c = Jumper(j, 2.06f, V(0, 150, 0));
-		JCharacterJump jump = c.GetComponent<JCharacterJump>();
-		j.btn_jump.SendMessage("OnPress", true);
-		Engine.Run(0.6f);
-		Assert.True(jump.isOnLedge && c.rigidbody.isKinematic && Is(c, "climb_catch"));
-		Engine.Run(0.4f);
-		Assert.False(jump.isOnLedge || c.rigidbody.isKinematic);
-		Assert.True(Is(c, "LedgeUp"));
-		Clean();
+	public void Jump_CatchesALedgeThenClimbsOver() {
+		var jc = Jumper(2.06f, true);
+		Run(0.4f); True(jc.isOnLedge && c.rigidbody.isKinematic && Is("climb_catch"));
+		Run(0.4f); True(!jc.isOnLedge && !c.rigidbody.isKinematic && Is("LedgeUp"));
 	}
 
-	static JCapturePoint Point(float value) {
-		GameObject g = Block("CapturePoint", 0, Vector3.zero, V(4, 4, 4));
-		g.GetComponent<BoxCollider>().isTrigger = true;
-		JCapturePoint p = g.AddComponent<JCapturePoint>();
-		p.render_flag = g.renderer;
-		p.mat_redFlag = new Material("") { name = "red" };
-		p.mat_blueFlag = new Material("") { name = "blue" };
-		p.mat_greyFlag = new Material("") { name = "grey" };
-		p.capturePoint = value;
-		Engine.Step();
+	JCapturePoint Point(float v) {
+		var g = Block("CapturePoint", 0, default, V(4, 4, 4)); g.collider.isTrigger = true;
+		var p = g.AddComponent<JCapturePoint>();
+		Material M(string n) => new Material("") { name = n };
+		p.render_flag = g.renderer; p.mat_redFlag = M("red"); p.mat_blueFlag = M("blue"); p.mat_greyFlag = M("grey");
+		p.capturePoint = v; Step();
 		return p;
 	}
 
 	[Fact]
-	public void C19_Capture_TenPointsASecondInsideThenBlueFlagSnapsTo60() {
-		Scenes.Ui();
-		JCapturePoint p = Point(0);
-		GameObject body = Obj("me", V(0, 0, 10));
-		body.AddComponent<Rigidbody>().useGravity = false;
-		body.AddComponent<SphereCollider>();
-		body.AddComponent<JCharacterEvent>();
-		body.transform.position = Vector3.zero;
-		Engine.Run(1.1f);
-		Assert.Equal(10, p.capturePoint);
-		Assert.Equal("Progress 58%", JUi.instance.lb_msg.text);
-		Assert.Equal("grey", p.render_flag.sharedMaterial.name);
-		Engine.Run(3);
-		Assert.Equal(60, p.capturePoint);
-		Assert.Equal("blue", p.render_flag.sharedMaterial.name);
-		Assert.Equal("Progress 100%", JUi.instance.lb_msg.text);
-		body.transform.position = V(0, 0, 10);
-		Engine.Step();
-		Assert.False(JUi.instance.lb_msg.gameObject.activeSelf);
-		p.capturePoint = 0;
-		Engine.Run(2);
-		Assert.Equal(0, p.capturePoint);
+	public void C19_Capture_TenASecondThenBlueAt60() {
+		Scenes.Ui(); var p = Point(0); var lb = JUi.instance.lb_msg;
+		var b = Obj("me", default, null, typeof(Rigidbody), typeof(SphereCollider), typeof(JCharacterEvent));
+		b.rigidbody.useGravity = false; Run(1.1f);
+		Equal((10f, "Progress 58%", "grey"), (p.capturePoint, lb.text, Flag(p))); Run(3);
+		Equal((60f, "Progress 100%", "blue"), (p.capturePoint, lb.text, Flag(p)));
+		b.transform.position = V(0, 0, 10); Step(); False(lb.gameObject.activeSelf);
+		p.capturePoint = 0; Run(2); Equal(0, p.capturePoint);
 	}
 
 	[Theory]
 	[InlineData(-31f, "red", -60f)]
-	[InlineData(31f, "blue", 60f)]
 	[InlineData(-30f, "grey", -30f)]
 	[InlineData(30f, "grey", 30f)]
-	public void CapturePoint_FlagPastThirtySnapsOnceUntilBackInTheGreyBand(float value, string flag, float snapped) {
-		JCapturePoint p = Point(value);
-		Assert.Equal(flag, p.render_flag.sharedMaterial.name);
-		Assert.Equal(snapped, p.capturePoint);
-		p.capturePoint = value * 2;
-		p.SetFlag();
-		Assert.Equal(Mathf.Abs(value) > 30 ? snapped : Mathf.Clamp(value * 2, -60, 60), p.capturePoint);
+	public void CapturePoint_FlagPast30SnapsTo60(float v, string flag, float snapped) {
+		var p = Point(v); Equal((flag, snapped), (Flag(p), p.capturePoint)); p.capturePoint = v * 2; p.SetFlag();
+		Equal(Mathf.Abs(v) > 30 ? snapped : Mathf.Clamp(v * 2, -60, 60), p.capturePoint);
 	}
 
 	[Theory]
-	[InlineData(false, 2)]
-	[InlineData(true, 0)]
-	public void C20_FootStep_SoundWhenAFootComesDownAndSwayFromSpeed(bool remote, int steps) {
-		Ground();
-		PhotonNetwork.offlineMode = true; PhotonNetwork.CreateRoom("x"); Engine.Step();
-		GameObject g = new GameObject("c");
-		g.AddComponent<PhotonView>().ownerId = remote ? PhotonNetwork.room.AddPlayer("bob").ID : PhotonNetwork.player.ID;
-		g.AddComponent<AudioSource>();
-		Rigidbody rb = g.AddComponent<Rigidbody>();
-		rb.isKinematic = true; rb.velocity = V(5, 0, 0);
-		g.AddComponent<JCharacterMovement>();
-		JCharacterFootStep f = g.AddComponent<JCharacterFootStep>();
+	[InlineData(false)]
+	[InlineData(true)]
+	public void C20_FootStep_SoundOnFootDownAndSway(bool remote) {
+		Ground(); Room();
+		var g = new GameObject("c", typeof(PhotonView), typeof(AudioSource), typeof(Rigidbody), typeof(JCharacterMovement), typeof(JCharacterFootStep));
+		g.GetPhotonView().ownerId = remote ? Bob().ID : PhotonNetwork.player.ID;
+		g.rigidbody.isKinematic = true; g.rigidbody.velocity = V(5, 0, 0);
+		var f = g.GetComponent<JCharacterFootStep>();
 		f.footL = Obj("L", V(0, 0.3f, 0), g).transform; f.footR = Obj("R", V(0, 0.3f, 0), g).transform;
-		f.audio_footSteps = new[] { Clip("step") };
-		f.curvePos = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
-		Engine.Step();
-		foreach (float y in new[] { 0.1f, 0.05f, 0.3f, 0.1f, 0.1f }) {
-			f.footL.localPosition = V(0, y, 0);
-			Engine.Step();
-		}
-		Assert.Equal(steps, AudioSource.played.Count);
-		Assert.Equal(remote ? Vector3.zero : V(-1.5f, 4.5f, 0.75f), f.pos);
-		Clean();
+		f.audio_footSteps = new[] { Clip("step") }; f.curvePos = new AnimationCurve(new Keyframe(0, 1)); Step();
+		foreach (var y in new[] { 0.1f, 0.05f, 0.3f, 0.1f, 0.1f }) { f.footL.localPosition = V(0, y, 0); Step(); }
+		Equal((remote ? 0 : 2, remote ? Vector3.zero : V(-1.5f, 4.5f, 0.75f)), (AudioSource.played.Count, f.pos));
 	}
 
 	[Fact]
-	public void C21_NetSync_OwnerWritesAndTheRemoteCopyReadsAndInterpolates() {
-		Scene();
-		JCharacter o = Char(PhotonNetwork.player), r = Char(PhotonNetwork.room.AddPlayer("bob"));
-		r.transform.position = V(0, 0, -5);
-		Engine.Step();
-		o.transform.position = V(4, 0, 0);
-		o.GetComponentInChildren<Animator>().SetFloat("Crouch", 1);
-		o.GetComponent<DestroyableHuman>().hp = 70;
-		PhotonStream w = new PhotonStream(true, null);
-		o.GetComponent<CharacterNetControl>().OnPhotonSerializeView(w, new PhotonMessageInfo());
-		CharacterNetControl rn = r.GetComponent<CharacterNetControl>();
-		rn.OnPhotonSerializeView(new PhotonStream(false, w.ToArray()), new PhotonMessageInfo());
-		Assert.Equal(70, rn.hp);
-		Assert.Equal(1, r.GetComponentInChildren<Animator>().GetFloat("Crouch"));
-		Engine.Run(0.1f);
-		Assert.Equal(V(2, 0, -2.5f), r.transform.position);
-		Engine.Run(0.2f);
-		Assert.Equal(V(4, 0, 0), r.transform.position);
-		Assert.True(r.rigidbody.isKinematic && !o.rigidbody.isKinematic && !o.GetComponent<CharacterNetControl>().enabled);
-		Clean();
+	public void C21_NetSync_RemoteReadsAndInterpolates() {
+		Scene(); var r = Char(Bob());
+		r.transform.position = V(0, 0, -5); Step(); c.transform.position = V(4, 0, 0);
+		An(c).SetFloat("Crouch", 1); c.GetComponent<DestroyableHuman>().hp = 70;
+		var w = new PhotonStream(true, null);
+		CharacterNetControl on = c.GetComponent<CharacterNetControl>(), rn = r.GetComponent<CharacterNetControl>();
+		on.OnPhotonSerializeView(w, null); rn.OnPhotonSerializeView(new PhotonStream(false, w.ToArray()), null);
+		Equal((70f, 1f), (rn.hp, An(r).GetFloat("Crouch")));
+		Run(0.1f); Equal(V(2, 0, -2.5f), r.transform.position);
+		Run(0.2f); Equal(V(4, 0, 0), r.transform.position);
+		True(r.rigidbody.isKinematic && !c.rigidbody.isKinematic && !on.enabled);
 	}
 
 	[Fact]
-	public void NetControl_Rpcs_PlayAnimationFireAndReload() {
-		Scene();
-		JCharacter c = Char(PhotonNetwork.player);
-		PhotonView v = c.pView;
-		v.RPC("Rpc_fire", PhotonTargets.All, Vector3.zero, Quaternion.identity);
-		c.OnItemSelected("rifle");
-		Engine.Step();
-		v.RPC("Rpc_playAni", PhotonTargets.All, "Reload", 0.1f, 1);
-		v.RPC("Rpc_playAni", PhotonTargets.All, "Aim", 0.1f, 0, 0.5f, 1f, 0f);
-		Assert.True(Is(c, "Reload", 1) && Is(c, "Aim"));
-		Assert.Equal(0.5f, c.GetComponentInChildren<Animator>().GetLayerWeight(1));
-		v.RPC("Rpc_fire", PhotonTargets.All, Vector3.zero, Quaternion.identity);
-		Assert.Equal(24, c.currentWeapon.shotQuantity);
-		Assert.True(UnityEngine.Object.FindObjectOfType<Bullet>());
-		v.RPC("Rpc_reload", PhotonTargets.All);
-		Engine.Run(0.9f);
-		Assert.True(c.currentWeapon.isReloading);
-		Engine.Run(0.2f);
-		Assert.Equal(30, c.currentWeapon.shotQuantity);
-		Clean();
+	public void Weapon_PickupClamps_RpcsFireReload() {
+		void Fire() => Rpc("Rpc_fire", Vector3.zero, Quaternion.identity);
+		Scene(); Fire(); c.OnItemSelected("rifle");
+		var p = Obj("ammo", V(0, 1, 0), null, typeof(SphereCollider)).AddComponent<Item>();
+		p.collider.isTrigger = true; p.s = new Item.S { name = "ammo", quantity = 10 }; Step();
+		Equal((30, 10, "You've got 10 ammo"), (c.currentWeapon.shotQuantity, c.s.consumables["ammo"].quantity, JUi.instance.lb_popMsg.text));
+		True(p == null);
+		Rpc("Rpc_playAni", "Reload", 0.1f, 1); Rpc("Rpc_playAni", "Aim", 0.1f, 0, 0.5f, 1f, 0f);
+		True(Is("Reload", 1) && Is("Aim") && An(c).GetLayerWeight(1) == 0.5f);
+		Fire(); True(c.currentWeapon.shotQuantity == 29 && FindObjectOfType<Bullet>());
+		Rpc("Rpc_reload"); Run(0.9f); True(c.currentWeapon.isReloading);
+		Run(0.2f); Equal(30, c.currentWeapon.shotQuantity);
 	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 public class MoversAndFishTests : System.IDisposable {
-	public void Dispose() { System.Console.WriteLine("LOGS " + string.Join(" | ", Debug.logs)); }
+	public void Dispose() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception")); }
 	public MoversAndFishTests() { Engine.Reset(); Random.seed = 7; }
 
 	// A script of the attacker's or the victim's root that answers the bite messages.
@@ -33,7 +33,7 @@ public class MoversAndFishTests : System.IDisposable {
 
 	[Fact]
 	public void W06_Aiming_LeadsTheDetectedTargetUntilStopped() {
-		Rigidbody ship = Body("ship", 0, 0, 0);
+		Rigidbody ship = Body("ship", 0, 0, 0); ship.velocity = new Vector3(-10, 0, 0);
 		Transform det = Node("det", 0, 0, 0, ship.transform);
 		det.gameObject.AddComponent<SphereCollider>().isTrigger = true;
 		Detector d = det.gameObject.AddComponent<Detector>();
@@ -48,15 +48,15 @@ public class MoversAndFishTests : System.IDisposable {
 		Rigidbody t = Body("target", 0, 0, 1000);
 		t.gameObject.layer = 9; t.gameObject.AddComponent<SphereCollider>(); t.velocity = new Vector3(50, 0, 0);
 		Engine.Step();
-		// target at x 1: the aim leads 50*1000*0.0012 = 60 units, the turret 50*1000*0.0008*0.5 = 20
-		Assert.InRange(Yaw(aim.transform), 0.0605f, 0.0615f);
-		Assert.InRange(Yaw(tur.rootRotateY), 0.0205f, 0.0215f);
+		// target 1.2 to the side: the aim leads by the relative speed 60*1000*0.0012 = 72, the turret by 50*1000*0.0008*0.5 = 20
+		Assert.InRange(Yaw(aim.transform), 0.0727f, 0.0737f);
+		Assert.InRange(Yaw(tur.rootRotateY), 0.0207f, 0.0217f);
 		Assert.Equal(0f, tur.rootRotateY.forward.y, 4);
 		Assert.InRange(tur.rootRoteteX.forward.y, 0.009f, 0.011f);
 		Near(new Vector3(0.1f, 0, -50), look.target.position);
 		look.target.position = new Vector3(0, 10, -40);
 		Engine.Run(1);
-		Assert.InRange(Yaw(aim.transform), 0.1105f, 0.1115f);
+		Assert.InRange(Yaw(aim.transform), 0.1328f, 0.1338f);
 		Near(new Vector3(0, 1, 1).normalized, look.transform.forward);
 		aim.StopLookAt(); tur.StopLookAt();
 		Vector3 f = aim.transform.forward, g = tur.rootRoteteX.forward;
@@ -78,6 +78,10 @@ public class MoversAndFishTests : System.IDisposable {
 		Rigidbody legs = Body("legs", 0, -5000, 0);
 		Wos.AI_8legs l8 = legs.gameObject.AddComponent<Wos.AI_8legs>();
 		l8.core = Node("core", 0, -5000, 0, legs.transform); l8.shell = Node("shell", 0, -5000, 0, legs.transform);
+		JPath path = Node("path", 0, 0, 0).gameObject.AddComponent<JPath>();
+		path.wps.Add(Node("b", 0, -9000, -3000).gameObject.AddComponent<JWaypoint>());
+		path.wps.Add(Node("a", 1000, -9000, 0).gameObject.AddComponent<JWaypoint>());
+		Rigidbody pat = Body("patrol", 0, -9000, 0); pat.gameObject.AddComponent<JSpaceshipAi>().path = path;
 		Engine.Run(1);
 		Near(new Vector3(0, 0, 50), dog.velocity, 0.1f); // pull 5 × speedFactor scaled by mass: 50 u/s² at mass 4
 		Assert.True(Vector3.Angle(hunter.transform.forward, foe.position - hunter.position) < 6); // from 16.7°
@@ -86,6 +90,7 @@ public class MoversAndFishTests : System.IDisposable {
 		Engine.Run(4.5f);
 		// the right probe hit the rock 5 times (-50°), applied once wandering starts at 5 s
 		Assert.Equal(100f, free.velocity.magnitude, 2); Assert.True(free.transform.forward.x < -0.5f);
+		Assert.True(pat.transform.forward.x > 0.9f); // turned toward the nearest waypoint, not the first
 	}
 
 	[Fact]
@@ -93,12 +98,13 @@ public class MoversAndFishTests : System.IDisposable {
 		Rigidbody dog = Body("dog", 0, 3000, 0);
 		dog.transform.rotation = Quaternion.Euler(-45, 0, 0);
 		Ai_dogFight df = dog.gameObject.AddComponent<Ai_dogFight>();
-		df.target = Node("up", 0, 9000, 100); df.followObj = Node("cam", 0, 0, 0);
+		df.target = Body("up", 0, 9000, 100).transform; df.followObj = Node("cam", 0, 0, 0);
 		Engine.Run(1);
-		Assert.True(dog.velocity.y < -1 && dog.transform.forward.y < 0); // no pull toward the target above
+		// the nose flips down and the push bends the dive steeper; the chase (pull toward the target above) is stopped
+		Assert.True(dog.transform.forward.y < -0.7f && dog.velocity.magnitude < 70);
 		Rigidbody low = Body("low", 0, 3, 0);
 		low.transform.rotation = Quaternion.Euler(45, 0, 0); low.velocity = new Vector3(0, -50, 50); low.gameObject.AddComponent<SphereCollider>();
-		df = low.gameObject.AddComponent<Ai_dogFight>(); df.target = Node("far", 0, 3, 5000); df.followObj = Node("cam2", 0, 0, 0);
+		df = low.gameObject.AddComponent<Ai_dogFight>(); df.target = Body("far", 0, 3, 5000).transform; df.followObj = Node("cam2", 0, 0, 0);
 		Node("ground", 0, -5, 0).gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 10, 100);
 		Engine.Run(0.3f);
 		Near(Vector3.up, low.transform.forward); // the reflected heading keeps only its vertical part

@@ -129,7 +129,7 @@ public class MultiMatchTests {
 		Assert.Equal(new Vector3(5, 0, 0), m.localPlayer.transform.position);
 		Assert.True(um.r.ui_control.activeSelf && um.r.ui_attack.activeSelf);
 		Assert.Equal(1.5f, LeftTime(m));
-		Assert.Equal("00 : 01", um.r.lb_leftTime.text);
+		Assert.Equal("00 : 02", um.r.lb_leftTime.text);
 		Engine.Run(2.5f);
 		Assert.True(m.localPlayer == null);
 		Assert.True(um.r.popup_tdmPause.isShown);

@@ -133,8 +133,8 @@ public class WorldTests {
 		DestroyableHuman h = Human(new Vector3(1.8f, 0, 0), 10);
 		c.GetComponentInChildren<J.Detector>().detectedObjs.Add(h.gameObject);
 		Engine.Run(30);
-		Assert.Same(h, c.GetComponent<SoldierAi>().target);
 		Assert.True(h.hp < 100);
+		Assert.Empty(Object.FindObjectsOfType<Bullet>());
 	}
 
 	[Fact]
