@@ -10,8 +10,8 @@ public class Bullet : MonoBehaviour {
 	public float lifeTime = 2f;
 	public LayerMask hitMask = -1;
 
-	protected PhotonView shooter;
-	protected float pow;
+	PhotonView shooter;
+	float pow;
 	float curSpeed;
 	float endTime;
 

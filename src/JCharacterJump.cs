@@ -317,7 +317,7 @@ public class JCharacterJump : Photon.MonoBehaviour
 							{
 								rigidbody.isKinematic = false;
 								rigidbody.useGravity = true;
-								StartCoroutine("IEnum_jump");
+								StartCoroutine("IEnum_jump", false);
 								break;
 							}
 							else

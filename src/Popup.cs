@@ -7,7 +7,7 @@ using UnityEngine;
 public class Popup : MonoBehaviour {
 	public bool isShown;
 
-	public virtual void Show() {
+	public void Show() {
 		isShown = true;
 		gameObject.SetActive(true);
 		if (JPopup.instance) {
@@ -16,7 +16,7 @@ public class Popup : MonoBehaviour {
 		}
 	}
 
-	public virtual void Hide() {
+	public void Hide() {
 		isShown = false;
 		gameObject.SetActive(false);
 		if (JPopup.instance) JPopup.instance.activePopups.Remove(this);

@@ -1,15 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Animator weights: upper-body layer 1 and the IK weights TpsIkControl uses.
+/// Animator weights: the upper-body layer 1 (no IK runs, so the IK weights go unused).
 /// </summary>
 public class TpsAniControl : MonoBehaviour
 {
-	[HideInInspector]
-	public bool isLocalPlayer;
-	[HideInInspector]
-	public float aimIkWeight, limbIkWeight;
-
 	Animator anim;
 
 	void Awake ()
@@ -19,13 +14,10 @@ public class TpsAniControl : MonoBehaviour
 
 	public void Init (bool isLocalPlayer)
 	{
-		this.isLocalPlayer = isLocalPlayer;
 	}
 
 	public void SetWeights (float layer1Weight, float aimIkWeight, float limbIkWeight)
 	{
 		anim.SetLayerWeight (1, layer1Weight);
-		this.aimIkWeight = aimIkWeight;
-		this.limbIkWeight = limbIkWeight;
 	}
 }

@@ -17,9 +17,8 @@ public class TpsInput : UserInputControl
 	JCharacterMovement movement;
 	TpsCam cam;
 
-	protected override void Awake ()
+	void Awake ()
 	{
-		base.Awake ();
 		movement = GetComponent<JCharacterMovement> ();
 	}
 

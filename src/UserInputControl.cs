@@ -4,6 +4,4 @@ using UnityEngine;
 /// Base of the local player's input; Unit.Init enables it on the local player only.
 /// </summary>
 public class UserInputControl : MonoBehaviour {
-	protected virtual void Awake () {
-	}
 }

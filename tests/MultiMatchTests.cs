@@ -301,7 +301,7 @@ public class MultiMatchTests {
 		d.ApplyDmg(new DamageInfo(gun, 50, Vector3.forward));
 		d.OnRpc_destroyThis(gun.owner, Vector3.forward, 50);
 		Assert.Equal(-10f, d.hp);
-		Assert.Equal(new[] { 1, 0 }, new[] { sm.deaths, sm.goldEarning });
+		Assert.Equal(new[] { 1, 0, 1 }, new[] { sm.deaths, sm.goldEarning, sm.redScore });
 		Assert.Equal(new Vector3(5, 0, 0), GameObject.Find("explosion(Clone)").transform.position);
 		Engine.Step();
 		Assert.True(d == null);
@@ -331,7 +331,7 @@ public class MultiMatchTests {
 		u.Init("red", false, true, true);
 		u.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 7);
 		u.destoryable.ApplyExplosionDmg(new DamageInfo(Gun(PhotonNetwork.player), 200, Vector3.up));
-		Assert.Equal(new[] { 3, 3 }, new[] { sm.goldEarning, User.ins.s.gold });
+		Assert.Equal(new[] { 3, 3, 1 }, new[] { sm.goldEarning, User.ins.s.gold, sm.kills });
 		Assert.Equal(new Vector3(0, 0, 7), GameObject.Find("explosion(Clone)").rigidbody.velocity);
 		Ok();
 	}

@@ -195,6 +195,7 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 		if (attacker != null) {
 			if (attacker == PhotonNetwork.player) {
 				sm.ChangeGoldEarning(unit.prizeGold);		
+				sm.AddKills();
 			
 				if (pView == null) {
 					string attackerColorName = Methods.GetColorName("blue", (int)attacker.customProperties["lv"], attacker.name);
@@ -222,6 +223,7 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 					if (attacker != null) {
 						mm.ActionOnPlayerDestroyed(attacker);
 						sm.AddDeaths();
+						sm.AddTeamScore(unit.team);
 						
 					}
 					else {

@@ -61,7 +61,7 @@ namespace Wos {
 			panel.UpdatePanel(tile);
 
 			if(!tile.stage.s.isPurchased && tile.canPurchase) {
-				int price = (int)tile.stage.openPrice_gold;
+				int price = tile.stage.openPrice_gold;
 				JPopup.instance.ShowPopupYesNo(JLang.Get("Purchase", "구매"),
 					JLang.Get("Open this tile for " + price + " gold?", price + " 골드로 이 타일을 여시겠습니까?"),
 					() => User.ins.ChangeGold(-price, () => {

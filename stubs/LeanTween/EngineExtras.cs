@@ -1,4 +1,4 @@
-// Stand-in host loop for the extras (LeanTween, A* paths, Unity Ads): not any library's code.
+// Stand-in for the extras' per-frame service (LeanTween, A* paths, Unity Ads), hooked into the engine loop: not any library's code.
 using System;
 using System.Collections.Generic;
 

@@ -6,10 +6,10 @@ using System.Reflection;
 using UnityEngine;
 using ExitGames.Client.Photon;
 
-public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, none = 4, au = 5 }
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum CloudRegionCode { eu = 0, us = 1 }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
 public class ServerSettings { public string AppID = ""; }
-public class TypedLobby { public string Name = ""; }
+public class TypedLobby { }
 public class RoomOptions
 {
 	public bool isVisible = true, isOpen = true;

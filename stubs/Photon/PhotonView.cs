@@ -27,7 +27,6 @@ public class PhotonMessageInfo
 
 	public PhotonMessageInfo() : this(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), null) { }
 	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view) { sender = player; timeInt = timestamp; photonView = view; }
-	public double timestamp { get { return (uint)timeInt / 1000.0; } }
 }
 
 public class PhotonStream
@@ -43,21 +42,7 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get { return write; } }
-	public bool isReading { get { return !write; } }
-	public int Count { get { return data.Count; } }
 	public object[] ToArray() { return data.ToArray(); }
-
-	public void SendNext(object obj)
-	{
-		if (write) data.Add(obj);
-		else Debug.LogError("Error: you cannot write/send to a stream that is in reading mode");
-	}
-
-	public object ReceiveNext()
-	{
-		if (write) { Debug.LogError("Error: you cannot read this stream that you are writing!"); return null; }
-		return data[current++];
-	}
 
 	public void Serialize<T>(ref T obj)
 	{

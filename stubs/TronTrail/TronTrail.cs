@@ -1,4 +1,4 @@
-// Stand-in for the TronTrail trail script: not its code.
+// Stand-in for TronTrail's trail script: not TronTrail's code.
 using UnityEngine;
 
 public class TronTrail : MonoBehaviour

@@ -11,13 +11,10 @@ namespace UnityEngine {
 		public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : fixedDeltaTime * timeScale; } }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1;
-		public static int frameCount { get { return Engine.frames; } }
 	}
 	public static partial class Engine { // stand-in: the host's side of Unity's player loop
-		internal class Inv { public MonoBehaviour mb; public string name; public double at; public float rep; public int frame; }
 		internal static List<GameObject> objs = new List<GameObject>();
 		internal static List<Coroutine> cos = new List<Coroutine>();
-		internal static List<Inv> invokes = new List<Inv>();
 		internal static List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
 		internal static double t, ft; internal static int frames; internal static bool inFixed;
 		static partial void ResetPhysics();
@@ -28,7 +25,7 @@ namespace UnityEngine {
 		static partial void UpdateExtras();
 		public static void Reset() {
 			foreach (GameObject g in objs.ToArray()) Kill(g);
-			objs.Clear(); cos.Clear(); invokes.Clear(); doomed.Clear();
+			objs.Clear(); cos.Clear(); doomed.Clear();
 			t = ft = 0; frames = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
 			Input.Reset(); Resources.Reset(); Debug.logs.Clear(); PlayerPrefs.DeleteAll(); Application.Reset();
 			ResetPhysics(); ResetPhoton(); ResetExtras();
@@ -51,10 +48,6 @@ namespace UnityEngine {
 			UpdatePhoton(); UpdateExtras();
 			Starts(); Each("Update");
 			foreach (Coroutine c in cos.ToArray()) if (!c.done && c.frame < frames && (c.wait is WaitForSeconds ? c.until <= t + 1e-6 : !(c.wait is WaitForFixedUpdate || c.wait is Coroutine))) Advance(c);
-			foreach (Inv i in invokes.ToArray()) if (i.mb.dead) invokes.Remove(i); else if (i.frame < frames && i.at <= t + 1e-6) {
-				if (i.rep >= 0) i.at += Math.Max(i.rep, 1e-4); else invokes.Remove(i);
-				Call(i.mb, i.name, null);
-			}
 			Each("LateUpdate");
 			foreach (var d in doomed.ToArray()) if (d.Value <= t + 1e-6) { doomed.Remove(d); Kill(d.Key); }
 			cos.RemoveAll(c => c.done);

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		internal static void MakeAsset(GameObject go) { foreach (GameObject g in go.Tree(true)) { g.asset = true; Engine.objs.Remove(g); } }
 		public static Object Load(string path) { Object o; return assets.TryGetValue(path, out o) ? o : null; }
 		public static Object Load(string path, Type systemTypeInstance) { Object o = Load(path); return systemTypeInstance.IsInstanceOfType(o) ? o : null; }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static void UnloadUnusedAssets() { }
 	}
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
@@ -30,19 +29,13 @@ namespace UnityEngine {
 	public static class PlayerPrefs {
 		static Dictionary<string, object> d = new Dictionary<string, object>();
 		static T Get<T>(string k, T def) { object v; return d.TryGetValue(k, out v) && v is T ? (T)v : def; }
-		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static void SetInt(string key, int value) { d[key] = value; }
-		public static void SetFloat(string key, float value) { d[key] = value; }
 		public static void SetString(string key, string value) { d[key] = value; }
 		public static bool HasKey(string key) { return d.ContainsKey(key); }
-		public static void DeleteKey(string key) { d.Remove(key); }
 		public static void DeleteAll() { d.Clear(); }
-		public static void Save() { }
 	}
 	public enum KeyCode {
-		None = 0, Return = 13, Escape = 27, Space = 32
+		Escape = 27
 	}
 	public static class Input {
 		static HashSet<KeyCode> next = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
@@ -56,11 +49,8 @@ namespace UnityEngine {
 		public static List<string> logs = new List<string>(); // stand-in: the last lines logged
 		static void Put(string s) { Console.WriteLine(s); logs.Add(s); if (logs.Count > 200) logs.RemoveAt(0); }
 		public static void Log(object message) { Put(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Put("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Put("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Put("Exception: " + exception); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0, bool depthTest = true) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0, bool depthTest = true) { }
@@ -73,8 +63,6 @@ namespace UnityEngine {
 	public sealed class RequireComponent : Attribute {
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 }
 namespace UnityEngine.Events {
@@ -84,16 +72,12 @@ namespace UnityEngine.Events {
 	public class UnityEvent {
 		[NonSerialized] List<UnityAction> ls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { ls.Add(call); }
-		public void RemoveListener(UnityAction call) { ls.Remove(call); }
-		public void RemoveAllListeners() { ls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in ls.ToArray()) a(); }
 	}
 	[Serializable]
 	public class UnityEvent<T0> {
 		[NonSerialized] List<UnityAction<T0>> ls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { ls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { ls.Remove(call); }
-		public void RemoveAllListeners() { ls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in ls.ToArray()) a(arg0); }
 	}
 }

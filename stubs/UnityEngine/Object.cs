@@ -26,7 +26,6 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t) { if (obj) Engine.doomed.Add(new KeyValuePair<Object, double>(obj, Engine.t + t)); }
-		public static void DestroyImmediate(Object obj) { Engine.Kill(obj); }
 		public static void DontDestroyOnLoad(Object target) { GameObject g = target as GameObject ?? (target as Component)?.gameObject; if (g) g.transform.root.gameObject.keep = true; }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -61,7 +60,6 @@ namespace UnityEngine {
 			bool was = activeInHierarchy; active = value;
 			if (was != activeInHierarchy) Engine.ActiveChanged(this, !was);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t) {
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
@@ -73,10 +71,8 @@ namespace UnityEngine {
 		public Component GetComponent(Type t) { return comps.FirstOrDefault(c => t.IsInstanceOfType(c)); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
-		public Component[] GetComponents(Type t) { return comps.Where(c => t.IsInstanceOfType(c)).ToArray(); }
 		internal IEnumerable<GameObject> Tree(bool all) { yield return this; foreach (Transform c in transform.kids.ToArray()) if (all || c.go.active) foreach (GameObject g in c.go.Tree(all)) yield return g; }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type t) { return GetComponentsInChildren(t, false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) {
 			return (includeInactive || On ? Tree(includeInactive) : new GameObject[0]).SelectMany(g => g.comps).Where(c => t.IsInstanceOfType(c)).ToArray();
@@ -88,20 +84,12 @@ namespace UnityEngine {
 		}
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
 			if (!activeInHierarchy) return;
 			bool got = false;
 			foreach (MonoBehaviour b in comps.OfType<MonoBehaviour>().ToArray()) got |= Engine.Call(b, methodName, value);
 			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			if (!activeInHierarchy) return;
-			bool got = false;
-			foreach (GameObject g in Tree(false).ToArray()) foreach (MonoBehaviour b in g.comps.OfType<MonoBehaviour>().ToArray()) got |= Engine.Call(b, methodName, parameter);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public static GameObject Find(string name) {
 			return Engine.objs.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
@@ -116,22 +104,14 @@ namespace UnityEngine {
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool CompareTag(string t) { return go.tag == t; }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type t) { return go.GetComponents(t); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return go.GetComponentsInChildren(t, includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public Component GetComponentInParent(Type t) { return go.GetComponentInParent(t); }
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, parameter, options); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
 	}
 	public class Behaviour : Component {
 		[SerializeField] bool m_Enabled = true;
@@ -151,14 +131,7 @@ namespace UnityEngine {
 			return Engine.Start(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
 		}
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in Engine.cos) if (c.mb == this && c.name == methodName) c.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Engine.cos) if (c.mb == this && c.e == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in Engine.cos) if (c.mb == this) c.done = true; }
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.invokes.Add(new Engine.Inv { mb = this, name = methodName, at = Engine.t + time, rep = repeatRate, frame = Time.frameCount }); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.mb == this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.mb == this && i.name == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.mb == this && i.name == methodName); }
 	}
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float s; public WaitForSeconds(float seconds) { s = seconds; } }

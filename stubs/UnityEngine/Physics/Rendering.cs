@@ -29,13 +29,6 @@ namespace UnityEngine
 			float k = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * l.z;
 			return new Vector3((l.x / (k * aspect) + 1) * 0.5f * Screen.width, (l.y / k + 1) * 0.5f * Screen.height, l.z);
 		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			float k = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-			Vector3 d = new Vector3((position.x / Screen.width * 2 - 1) * k * aspect, (position.y / Screen.height * 2 - 1) * k, 1);
-			return new Ray(transform.position, transform.rotation * d);
-		}
 	}
 
 	public class Renderer : Component
@@ -72,13 +65,10 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
 	}
 
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 
 	public class Material : Object
