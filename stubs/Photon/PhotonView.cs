@@ -116,9 +116,7 @@ public class PhotonView : Photon.MonoBehaviour
 	object[] Fit(ParameterInfo[] ps, object[] args)
 	{
 		bool info = ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(PhotonMessageInfo);
-		if (ps.Length != args.Length && !info) return null;
-		for (int i = 0; i < args.Length; i++)
-			if (args[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(args[i])) return null;
-		return info ? args.Concat(new object[] { new PhotonMessageInfo(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), this) }).ToArray() : args;
+		if (!Engine.Fits(info ? ps.Take(args.Length).ToArray() : ps, args)) return null;
+		return info ? args.Concat(new object[] { new PhotonMessageInfo { photonView = this } }).ToArray() : args;
 	}
 }

@@ -63,7 +63,7 @@ namespace UnityEngine {
 			}
 			return ms.FirstOrDefault(m => Fits(m.GetParameters(), args)) ?? ms.FirstOrDefault(m => m.GetParameters().Length == args.Length) ?? ms.FirstOrDefault(m => m.GetParameters().Length == 0);
 		}
-		static bool Fits(ParameterInfo[] ps, object[] a) {
+		internal static bool Fits(ParameterInfo[] ps, object[] a) {
 			if (ps.Length != a.Length) return false;
 			for (int i = 0; i < a.Length; i++) if (a[i] == null ? ps[i].ParameterType.IsValueType : !ps[i].ParameterType.IsInstanceOfType(a[i])) return false;
 			return true;
