@@ -152,6 +152,7 @@ public class LobbyAndSingleMatchTests {
 
 	[Fact]
 	public void C05_SingleMatch_TimeOverShowsResult() {
+		Application.AddScene("CS_2_lobby", () => Scenes.Lobby());
 		SingleGameManager sgm = Match(10);
 		GameUiManager um = Object.FindObjectOfType<GameUiManager>();
 		Engine.Step();
@@ -182,6 +183,12 @@ public class LobbyAndSingleMatchTests {
 		Assert.Equal("7", P.lb_resultGold.text);
 		JPopup.instance.OnClick_result();
 		Assert.Equal("CS_2_lobby", Application.loadedLevelName);
+		CS.LobbyManager lm = Object.FindObjectOfType<CS.LobbyManager>();
+		Engine.Step();
+		Assert.Equal("Not Connected", lm.lb_playersInServer.text);
+		Engine.Run(1);
+		Assert.True(PhotonNetwork.insideLobby);
+		Assert.Equal("1 Players", lm.lb_playersInServer.text);
 		NoExceptions();
 	}
 
