@@ -70,9 +70,9 @@ public class DamageReceiver : Photon.MonoBehaviour
 	{
 		if (PhotonNetwork.connected)
 		{
-			// Only the client owning the attacker sends the RPC, so one hit is applied once rather
-			// than once per connected client.
-			if (attacker.GetPhotonView().owner != PhotonNetwork.player) 
+			// Only the client running the attacker (its owner, or the master client for an AI scene
+			// object) sends the RPC, so one hit is applied once rather than once per connected client.
+			if (!attacker.GetPhotonView().isMine) 
 			{
 				return;
 			}

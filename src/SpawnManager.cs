@@ -4,7 +4,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Team spawn points, and the stage's red AI units kept spawned: one that is destroyed comes back
-/// on a red spawn point at the next check.
+/// on a red spawn point at the next check. They are scene objects: no player owns them, the
+/// master client runs them.
 /// </summary>
 public class SpawnManager : MonoBehaviour {
 	public List<Transform> blueSpawns;
@@ -25,7 +26,7 @@ public class SpawnManager : MonoBehaviour {
 
 	public GameObject SpawnRed (string path) {
 		Transform sp = redSpawns[Random.Range(0, redSpawns.Count)];
-		GameObject obj = PhotonNetwork.Instantiate(path, sp.position, sp.rotation, 0);
+		GameObject obj = PhotonNetwork.InstantiateSceneObject(path, sp.position, sp.rotation, 0, null);
 		obj.GetComponent<Unit>().Init("red", false, true, true);
 		return obj;
 	}

@@ -263,9 +263,14 @@ public class LobbyAndSingleMatchTests {
 		Engine.Run(3.5f);
 		GameObject first = sgm.localPlayer;
 		Unit red = Object.FindObjectsOfType<Unit>().First(x => x.team == "red");
+		first.GetComponent<Unit>().prizeGold = 3;
 		first.GetComponent<J.Destroyable>().ApplyDmg(new J.DamageInfo(red.pView, 150, Vector3.forward));
 		Engine.Step();
 		Assert.True(first == null);
+		ScoreManager sm = Object.FindObjectOfType<ScoreManager>();
+		Assert.Equal(0, sm.kills);
+		Assert.Equal(0, sm.goldEarning);
+		Assert.Equal(100, u.s.gold);
 		Engine.Run(4.9f);
 		GameObject countDown = Object.FindObjectOfType<GameUiManager>().r.lb_countDown.gameObject;
 		Assert.False(countDown.activeSelf);

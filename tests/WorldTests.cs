@@ -86,7 +86,7 @@ public class WorldTests {
 		return w;
 	}
 
-	// A red AI soldier (root layer 11) on a 20×20 graph over flat ground; its weapon is picked from the five listed.
+	// A red AI soldier (root layer 11, a scene object as SpawnManager makes it) on a 20×20 graph over flat ground; its weapon is picked from the five listed.
 	static JCharacter Soldier(params PortableWeapon[] ws) {
 		Random.seed = 7;
 		new GameObject("graph").AddComponent<AstarPath>().size = new Vector2(20, 20);
@@ -96,7 +96,7 @@ public class WorldTests {
 		GameObject d = new GameObject("detector"); d.transform.parent = g.transform; d.AddComponent<SphereCollider>().isTrigger = true;
 		J.Detector det = d.AddComponent<J.Detector>(); det.detectingRadius = 30; det.detectedObjs = new List<GameObject>();
 		det.actions_enemyDetected = new UnityEvent(); det.acitons_enemyNotDetected = new UnityEvent();
-		g.AddComponent<PhotonView>().ownerId = PhotonNetwork.player.ID;
+		g.AddComponent<PhotonView>();
 		g.AddComponent<Rigidbody>().useGravity = false;
 		g.AddComponent<TpsAniControl>(); g.AddComponent<JCharacterMovement>();
 		JCharacter c = g.AddComponent<JCharacter>();

@@ -161,11 +161,23 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
 	{
+		return Spawn(prefabName, position, rotation, player.ID);
+	}
+
+	// A scene object: no player owns it (owner null), the master client runs it.
+	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
+	{
+		if (!isMasterClient) { Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient in this room."); return null; }
+		return Spawn(prefabName, position, rotation, 0);
+	}
+
+	static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int ownerId)
+	{
 		GameObject prefab = room == null ? null : Resources.Load(prefabName, typeof(GameObject)) as GameObject;
 		if (!prefab) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + (room == null ? ". Client should be in a room." : ". Verify the Prefab is in a Resources folder.")); return null; }
 		PhotonView[] vs = prefab.GetComponentsInChildren<PhotonView>(true);
-		int id = player.ID * 1000;
-		foreach (PhotonView v in vs) { v.ownerId = player.ID; v.viewIdField = id = FreeId(id); }
+		int id = ownerId * 1000;
+		foreach (PhotonView v in vs) { v.ownerId = ownerId; v.viewIdField = id = FreeId(id); }
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
 		foreach (PhotonView v in vs) v.ownerId = v.viewIdField = 0;
 		instantiated.Add(go);
