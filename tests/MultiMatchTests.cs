@@ -218,18 +218,20 @@ public class MultiMatchTests {
 
 	[Fact]
 	public void C12_Score_DeathScoresForTheOtherTeam() {
-		Scene();
-		PhotonNetwork.offlineMode = true;
-		PhotonNetwork.CreateRoom("x", new RoomOptions { customRoomProperties = new Hashtable { { "blueScore", 2 }, { "redScore", 1 } } }, null);
-		Engine.Step();
+		PhotonNetwork.AddRoom("a", new RoomOptions { maxPlayers = 8, customRoomProperties = new Hashtable { { "blueScore", 2 }, { "redScore", 1 } } });
+		Match();
+		Engine.Run(0.1f);
 		Assert.Equal("2", sm.lb_blueScore.text);
 		Assert.Equal("1", sm.lb_redScore.text);
-		sm.AddTeamScore("blue");
-		Assert.Equal("2", sm.lb_redScore.text);
-		Assert.Equal(2, PhotonNetwork.room.customProperties["redScore"]);
-		sm.AddTeamScore("red");
+		PhotonPlayer bob = PhotonNetwork.room.AddPlayer("bob");
+		bob.SetCustomProperties(new Hashtable { { "team", "red" }, { "unitData", SerializationHelpers.SerializeToContent<Unit.S, FullSerializerSerializer>(new Unit.S()) } });
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load("unit"));
+		go.GetComponent<PhotonView>().ownerId = bob.ID;
+		Engine.Step();
+		go.GetPhotonView().RPC("Rpc_destroyThis", PhotonTargets.All, PhotonNetwork.room.AddPlayer("carl"), Vector3.forward, 50f);
 		Assert.Equal("3", sm.lb_blueScore.text);
 		Assert.Equal(3, PhotonNetwork.room.customProperties["blueScore"]);
+		Assert.Equal(0, sm.deaths);
 		Ok();
 	}
 

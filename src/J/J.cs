@@ -204,7 +204,8 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 				}
 			}	
 		
-			
+			// Every client receives the death, so each counts the multi match's team score.
+			if (mm != null) sm.AddTeamScore(unit.team);
 		}
 		
 		if (pView != null) {
@@ -223,7 +224,6 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 					if (attacker != null) {
 						mm.ActionOnPlayerDestroyed(attacker);
 						sm.AddDeaths();
-						sm.AddTeamScore(unit.team);
 						
 					}
 					else {
