@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The local player's input: the Joystic turned into a world move relative to the camera.
-/// While auto-moving the character walks straight ahead, steered by whoever turns it.
+/// While auto-moving the character walks ahead without turning itself, steered by whoever turns it.
 /// </summary>
 public class TpsInput : UserInputControl
 {
@@ -35,7 +35,7 @@ public class TpsInput : UserInputControl
 			+ Vector3.Scale (view.right, new Vector3 (1, 0, 1)).normalized * m.x;
 
 		if (isAutoMoving)
-			movement.UpdateState (transform.forward * autoMoveInput, transform.position + transform.forward);
+			movement.UpdateState (transform.forward * autoMoveInput, transform.position);
 		else if (isOnLadder)
 			movement.UpdateState_onLadder (moveInput);
 		else

@@ -139,10 +139,10 @@ public class CharacterTests : IDisposable {
 		True(r.name == "remote" && r.currentWeapon.s.name == "pistol");
 	}
 
-	GameObject Actor(string tag, float z, float w) {
+	GameObject Actor(string tag, float z, float w, float x = 0) {
 		Scene(typeof(JCharacterAction));
 		c.GetComponent<JCharacterAction>().layerMask_forAction = 1 << 12; Step();
-		return Block(tag, 12, V(0, 1.5f, z), V(w, 3, 0.2f));
+		return Block(tag, 12, V(x, 1.5f, z), V(w, 3, 0.2f));
 	}
 
 	[Fact]
@@ -157,11 +157,11 @@ public class CharacterTests : IDisposable {
 	}
 
 	[Fact]
-	public void Action_Ladder_ClimbsThenLedgesUp() {
-		var l = Actor("Ladder", 1.5f, 1); Obj("bottom", V(0, 0, 0.1f), l); Obj("top", V(0, 2, 0.1f), l);
-		var i = c.GetComponent<TpsInput>(); j.move = V(0, 150, 0); Act(); Run(0.5f);
+	public void C17_Action_LadderOffTheFacingLine_ClimbsThenLedgesUp() {
+		var l = Actor("Ladder", 1, 2, 1.2f); Obj("bottom", V(1.2f, 0, 0.5f), l); Obj("top", V(1.2f, 2, 0.5f), l);
+		Ground(); var i = c.GetComponent<TpsInput>(); j.move = V(0, 150, 0); Act(); Run(1.2f);
 		True(c.rigidbody.isKinematic && Is("ClimbLadderSideRung"));
-		Run(1); True(i.isOnLadder && c.transform.position.y is > 0.5f and < 1f);
+		Run(1.1f); True(i.isOnLadder && c.transform.position.y is > 0.5f and < 1f);
 		Run(1.5f);
 		True(!i.isOnLadder && c.rigidbody.useGravity && Is("LedgeUp") && c.transform.position.y > 2);
 	}
