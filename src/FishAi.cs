@@ -106,6 +106,7 @@ public class FishAi : MonoBehaviour
 
 	IEnumerator IEnum_freeMove()
 	{
+		state = State.FreeMove;
 		StartCoroutine("IEnum_checkDanger");
 
 		while (true)

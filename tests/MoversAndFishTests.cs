@@ -245,10 +245,15 @@ public class MoversAndFishTests : System.IDisposable {
 	[InlineData(FishAi.Type.Uneatable, 20, 20, FishAi.State.FreeMove)]
 	[InlineData(FishAi.Type.Eatable, 20, -20, FishAi.State.FreeMove)] // player behind
 	public void F01_FishSeeingThePlayer_ActsByType(FishAi.Type type, float hp, float playerZ, FishAi.State state) {
-		Node("player", 0, 0, playerZ).tag = "Player";
+		Transform player = Node("player", 0, 0, playerZ);
+		player.tag = "Player";
 		FishAi f = ((GameObject)Object.Instantiate(Fish(type, hp))).GetComponent<FishAi>();
 		Engine.Run(0.1f);
 		Assert.Equal(state, f.state);
+		// The "FreeMove" that DamageSender sends after a kill, with the player out of sight.
+		player.position = new Vector3(0, 0, -20);
+		f.SendMessage("FreeMove");
+		Assert.Equal(FishAi.State.FreeMove, f.state);
 	}
 
 	static Transform Jaws(string tag, float hp, out Got shark, out Got prey) {
