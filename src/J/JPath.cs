@@ -1,9 +1,11 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace J {
-	/// <summary>A path of waypoints, in order.</summary>
-	public class JPath : MonoBehaviour {
-		public List<JWaypoint> wps = new List<JWaypoint>();
-	}
+
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>A path of waypoints, in order.</summary>
+public class JPath : MonoBehaviour {
+	public List<JWaypoint> wps = new List<JWaypoint>();
+}
+
 }

@@ -1,7 +1,9 @@
+namespace J {
+
 using UnityEngine;
 
-namespace J {
-	/// <summary>Marks a waypoint of a JPath.</summary>
-	public class JWaypoint : MonoBehaviour {
-	}
+/// <summary>Marks a waypoint of a JPath.</summary>
+public class JWaypoint : MonoBehaviour {
+}
+
 }

@@ -33,10 +33,10 @@ namespace FullInspector {
 		public static string SerializeToContent<T, TSerializer>(T value) where TSerializer : BaseSerializer, new() { return new TSerializer().Serialize(typeof(T), value); }
 		public static T DeserializeFromContent<T, TSerializer>(string content) where TSerializer : BaseSerializer, new() { return (T)new TSerializer().Deserialize(typeof(T), content); }
 	}
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)] public sealed class InspectorShowIfAttribute : Attribute { public string ConditionalMemberName; public InspectorShowIfAttribute(string conditionalMemberName) { ConditionalMemberName = conditionalMemberName; } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class InspectorButtonAttribute : Attribute { public string DisplayName; public InspectorButtonAttribute(string displayName) { DisplayName = displayName; } }
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)] public sealed class InspectorCommentAttribute : Attribute { public string Comment; public InspectorCommentAttribute(string comment) { Comment = comment; } }
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)] public sealed class InspectorShowIfAttribute : Attribute { public InspectorShowIfAttribute(string conditionalMemberName) { } }
+	[AttributeUsage(AttributeTargets.Method)] public sealed class InspectorButtonAttribute : Attribute { public InspectorButtonAttribute(string displayName) { } }
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)] public sealed class InspectorCommentAttribute : Attribute { public InspectorCommentAttribute(string comment) { } }
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class InspectorHidePrimaryAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)] public sealed class InspectorOrderAttribute : Attribute { public double Order; public InspectorOrderAttribute(double order) { Order = order; } }
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)] public sealed class InspectorOrderAttribute : Attribute { public InspectorOrderAttribute(double order) { } }
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class ShowInInspectorAttribute : Attribute { }
 }

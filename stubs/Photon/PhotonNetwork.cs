@@ -2,12 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using ExitGames.Client.Photon;
 
 public enum CloudRegionCode { eu = 0, us = 1 }
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
+public enum PhotonTargets { All }
 public class ServerSettings { public string AppID = ""; }
 public class TypedLobby { }
 public class RoomOptions
@@ -25,7 +24,7 @@ public static class PhotonNetwork
 	public static Room room { get; private set; }
 	static bool online, connecting, offline, lobby;
 	static string region;
-	static int serverMs, nextSerialize, session;
+	static int serverMs, session;
 	static List<Action> pending = new List<Action>();
 	static List<Room> rooms = new List<Room>();
 	static List<GameObject> instantiated = new List<GameObject>();
@@ -87,7 +86,6 @@ public static class PhotonNetwork
 	}
 
 	public static bool CreateRoom(string roomName) { return Enter(roomName, null, true, false); }
-	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return Enter(roomName, roomOptions, true, false); }
 	public static bool JoinRoom(string roomName) { return Enter(roomName, null, false, true); }
 	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return Enter(roomName, roomOptions, true, true); }
 
@@ -220,7 +218,7 @@ public static class PhotonNetwork
 		room = null;
 		online = connecting = offline = lobby = false;
 		region = null;
-		serverMs = nextSerialize = 0;
+		serverMs = 0;
 		session++;
 		pending.Clear();
 		rooms.Clear();
@@ -234,14 +232,5 @@ public static class PhotonNetwork
 		List<Action> now = pending;
 		pending = new List<Action>();
 		foreach (Action a in now) a();
-		if (serverMs < nextSerialize) return;
-		nextSerialize = serverMs + 100;
-		if (!online || room == null || room.playerCount < 2) return;
-		foreach (PhotonView v in views.Values.ToList())
-			if (v && v.observed && v.isMine && v.gameObject.activeInHierarchy)
-			{
-				MethodInfo m = v.observed.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (m != null) m.Invoke(v.observed, BindingFlags.DoNotWrapExceptions, null, new object[] { new PhotonStream(true, null), new PhotonMessageInfo(player, serverMs, v) }, null);
-			}
 	}
 }

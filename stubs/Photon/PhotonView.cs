@@ -19,15 +19,7 @@ public static class Extensions
 	public static PhotonView GetPhotonView(this GameObject go) { return go.GetComponent<PhotonView>(); }
 }
 
-public class PhotonMessageInfo
-{
-	int timeInt;
-	public PhotonPlayer sender;
-	public PhotonView photonView;
-
-	public PhotonMessageInfo() : this(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), null) { }
-	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view) { sender = player; timeInt = timestamp; photonView = view; }
-}
+public class PhotonMessageInfo { }
 
 public class PhotonStream
 {
@@ -54,7 +46,6 @@ public class PhotonStream
 public class PhotonView : Photon.MonoBehaviour
 {
 	public int ownerId;
-	public Component observed;
 	[SerializeField] internal int viewIdField;
 
 	public int viewID
@@ -85,8 +76,7 @@ public class PhotonView : Photon.MonoBehaviour
 
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
-		if (target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered && (target != PhotonTargets.MasterClient || PhotonNetwork.isMasterClient))
-			ExecuteRpc(methodName, parameters);
+		ExecuteRpc(methodName, parameters);
 	}
 
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
@@ -117,6 +107,6 @@ public class PhotonView : Photon.MonoBehaviour
 	{
 		bool info = ps.Length == args.Length + 1 && ps[args.Length].ParameterType == typeof(PhotonMessageInfo);
 		if (!Engine.Fits(info ? ps.Take(args.Length).ToArray() : ps, args)) return null;
-		return info ? args.Concat(new object[] { new PhotonMessageInfo { photonView = this } }).ToArray() : args;
+		return info ? args.Concat(new object[] { new PhotonMessageInfo() }).ToArray() : args;
 	}
 }

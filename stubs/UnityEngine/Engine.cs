@@ -21,14 +21,17 @@ namespace UnityEngine {
 		static partial void StepPhysics(float dt);
 		static partial void ResetPhoton();
 		static partial void UpdatePhoton();
-		static partial void ResetExtras();
-		static partial void UpdateExtras();
+		static partial void ResetTweens();
+		static partial void UpdateTweens();
+		static List<Action> nextFrame = new List<Action>();
+		// stand-in: runs the action at the start of the next frame (A* paths, Unity Ads)
+		internal static void NextFrame(Action a) { nextFrame.Add(a); }
 		public static void Reset() {
 			foreach (GameObject g in objs.ToArray()) Kill(g);
 			objs.Clear(); cos.Clear(); doomed.Clear();
 			t = ft = 0; frames = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
 			Input.Reset(); Resources.Reset(); Debug.logs.Clear(); PlayerPrefs.DeleteAll(); Application.Reset();
-			ResetPhysics(); ResetPhoton(); ResetExtras();
+			nextFrame.Clear(); ResetPhysics(); ResetPhoton(); ResetTweens();
 		}
 		public static void Run(float seconds) { for (int n = (int)Math.Round(seconds / 0.02f); n > 0; n--) Step(); }
 		static IEnumerable<MonoBehaviour> Live() {
@@ -45,7 +48,10 @@ namespace UnityEngine {
 				inFixed = false; ft += Time.fixedDeltaTime;
 			}
 			t = nt; frames++; Input.Frame();
-			UpdatePhoton(); UpdateExtras();
+			UpdatePhoton();
+			List<Action> due = nextFrame; nextFrame = new List<Action>();
+			foreach (Action a in due) a();
+			UpdateTweens();
 			Starts(); Each("Update");
 			foreach (Coroutine c in cos.ToArray()) if (!c.done && c.frame < frames && (c.wait is WaitForSeconds ? c.until <= t + 1e-6 : !(c.wait is WaitForFixedUpdate || c.wait is Coroutine))) Advance(c);
 			Each("LateUpdate");

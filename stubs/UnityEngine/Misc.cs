@@ -11,7 +11,7 @@ namespace UnityEngine {
 		public static Object Load(string path, Type systemTypeInstance) { Object o = Load(path); return systemTypeInstance.IsInstanceOfType(o) ? o : null; }
 		public static void UnloadUnusedAssets() { }
 	}
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 	public static class Application {
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		public static string loadedLevelName = "";
@@ -61,7 +61,7 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Method)] public sealed class RPC : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute {
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 	}
 }

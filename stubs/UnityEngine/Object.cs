@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 namespace UnityEngine {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
 	public class Object {
 		static int ids;
 		int id = ++ids;
@@ -23,7 +22,6 @@ namespace UnityEngine {
 		internal Object Copy() { Object o = (Object)MemberwiseClone(); o.id = ++ids; return o; }
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t) { if (obj) Engine.doomed.Add(new KeyValuePair<Object, double>(obj, Engine.t + t)); }
 		public static void DontDestroyOnLoad(Object target) { GameObject g = target as GameObject ?? (target as Component)?.gameObject; if (g) g.transform.root.gameObject.keep = true; }
@@ -63,7 +61,7 @@ namespace UnityEngine {
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t) {
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 }) if (q != null && GetComponent(q) == null) AddComponent(q);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = (Component)Activator.CreateInstance(t, true); c.go = this; comps.Add(c);
 			Engine.Wake(c);
 			return c;

@@ -1,8 +1,7 @@
 // Stand-in for Unity's Transform: not Unity's code.
-using System.Collections;
 using System.Collections.Generic;
 namespace UnityEngine {
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform p;
 		internal List<Transform> kids = new List<Transform>();
 		public Vector3 localPosition;
@@ -22,7 +21,6 @@ namespace UnityEngine {
 			if (was != go.activeInHierarchy) Engine.ActiveChanged(go, !was);
 		}
 		public Transform root { get { return p == null ? this : p.root; } }
-		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
 		public Transform Find(string name) {
 			Transform t = this;
 			foreach (string n in name.Split('/')) { t = t.kids.Find(k => k.go.name == n); if (t == null) return null; }
@@ -41,8 +39,8 @@ namespace UnityEngine {
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 TransformPoint(Vector3 v) { v = localPosition + localRotation * Vector3.Scale(localScale, v); return p == null ? v : p.TransformPoint(v); }
 		public Vector3 InverseTransformPoint(Vector3 v) {
 			if (p != null) v = p.InverseTransformPoint(v);
@@ -50,8 +48,7 @@ namespace UnityEngine {
 			return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
 		}
 		public Vector3 InverseTransformDirection(Vector3 v) { return Quaternion.Inverse(rotation) * v; }
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers), relativeTo); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
-		void Rotate(Quaternion q, Space s) { if (s == Space.Self) localRotation = localRotation * q; else rotation = q * rotation; }
+		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
+		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 	}
 }

@@ -96,11 +96,6 @@ namespace UnityEngine {
 			Quaternion q = new Quaternion(a.x * u + b.x * s, a.y * u + b.y * s, a.z * u + b.z * s, a.w * u + b.w * s);
 			float m = (float)Math.Sqrt(Dot(q, q)); return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
-		public static Quaternion FromToRotation(Vector3 a, Vector3 b) {
-			Vector3 ax = Vector3.Cross(a, b); float an = Vector3.Angle(a, b);
-			if (ax.sqrMagnitude < 1e-10f) { if (an < 90) return identity; ax = Vector3.Cross(a, Vector3.right); if (ax.sqrMagnitude < 1e-10f) ax = Vector3.Cross(a, Vector3.up); }
-			return AngleAxis(an, ax);
-		}
 		public static Quaternion operator *(Quaternion a, Quaternion b) {
 			return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
 				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);

@@ -7,39 +7,30 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string name;
-		public float length, normalizedTime;
+		public float length;
 		public bool IsName(string name) { return this.name != null && (name == this.name || name.EndsWith("." + this.name)); }
 	}
 
 	public class Animator : Behaviour
 	{
-		class State { public string name; public float t0, n0; }
 		public float speed = 1;
 		Dictionary<string, float> floats = new Dictionary<string, float>();
 		Dictionary<int, float> weights = new Dictionary<int, float>();
-		Dictionary<int, State> states = new Dictionary<int, State>();
+		Dictionary<int, string> states = new Dictionary<int, string>();
 		const float Length = 1; // stand-in: every state's clip lasts 1 s
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
 		public void SetLayerWeight(int layerIndex, float weight) { weights[layerIndex] = weight; }
 		public float GetLayerWeight(int layerIndex) { float w; return weights.TryGetValue(layerIndex, out w) ? w : layerIndex == 0 ? 1 : 0; }
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName, layer, normalizedTime); }
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(stateName, layer, normalizedTime); }
-
-		void Enter(string s, int layer, float nt)
-		{
-			if (layer < 0) layer = 0;
-			State c;
-			if (float.IsNegativeInfinity(nt) && states.TryGetValue(layer, out c) && c.name == s) return;
-			states[layer] = new State { name = s, t0 = Time.time, n0 = float.IsNegativeInfinity(nt) ? 0 : nt };
-		}
+		public void Play(string stateName, int layer = -1) { states[Math.Max(layer, 0)] = stateName; }
+		public void CrossFade(string stateName, float transitionDuration, int layer = -1) { Play(stateName, layer); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			State c;
-			if (!states.TryGetValue(layerIndex, out c)) return new AnimatorStateInfo { length = Length };
-			return new AnimatorStateInfo { name = c.name, length = Length, normalizedTime = c.n0 + (Time.time - c.t0) * speed / Length };
+			string s;
+			states.TryGetValue(layerIndex, out s);
+			return new AnimatorStateInfo { name = s, length = Length };
 		}
 	}
 

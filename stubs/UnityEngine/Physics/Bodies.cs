@@ -3,8 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse }
-
 	public class Rigidbody : Component
 	{
 		public float mass = 1, drag = 0, angularDrag = 0.05f;
@@ -15,17 +13,11 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get { return w; } set { w = value; still = 0; } }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		internal Vector3 acc, dv;
+		internal Vector3 acc;
 		internal Vector3? movePos;
 		internal Quaternion? moveRot;
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (mode == ForceMode.Force) acc += force / mass;
-			else if (mode == ForceMode.Acceleration) acc += force;
-			else if (mode == ForceMode.Impulse) dv += force / mass;
-			else dv += force;
-		}
+		public void AddForce(Vector3 force) { acc += force / mass; }
 		public void MovePosition(Vector3 position) { movePos = position; }
 		public void MoveRotation(Quaternion rot) { moveRot = rot; }
 
@@ -33,16 +25,16 @@ namespace UnityEngine
 		{
 			if (movePos.HasValue) transform.position = movePos.Value;
 			if (moveRot.HasValue) transform.rotation = moveRot.Value;
-			if (movePos.HasValue || moveRot.HasValue || acc != Vector3.zero || dv != Vector3.zero) still = 0;
+			if (movePos.HasValue || moveRot.HasValue || acc != Vector3.zero) still = 0;
 			movePos = null; moveRot = null;
 			if (!isKinematic)
 			{
-				v = (v + dv + (acc + (useGravity ? Physics.gravity : Vector3.zero)) * dt) * (1f / (1f + drag * dt));
+				v = (v + (acc + (useGravity ? Physics.gravity : Vector3.zero)) * dt) * (1f / (1f + drag * dt));
 				w = w * (1f / (1f + angularDrag * dt));
 				transform.position += v * dt;
 				if (w.sqrMagnitude > 1e-10f) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
 			}
-			acc = dv = Vector3.zero;
+			acc = Vector3.zero;
 		}
 
 		// Unity lets a body left alone whose speeds stay under its sleep thresholds (0.14) for a while come to rest.
@@ -74,7 +66,6 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision

@@ -249,13 +249,13 @@ namespace UnityEngine
 
 		static void Send(Pair p, string msg, bool collision)
 		{
-			To(p.a, msg, collision ? Hit(p.a, p.b, p.p, p.n) : (object)p.b);
-			To(p.b, msg, collision ? Hit(p.b, p.a, p.p, -p.n) : (object)p.a);
+			To(p.a, msg, collision ? Hit(p.b, p.p, p.n) : (object)p.b);
+			To(p.b, msg, collision ? Hit(p.a, p.p, -p.n) : (object)p.a);
 		}
 
-		static Collision Hit(Collider self, Collider other, Vector3 p, Vector3 n)
+		static Collision Hit(Collider other, Vector3 p, Vector3 n)
 		{
-			return new Collision { collider = other, contacts = new ContactPoint[] { new ContactPoint { point = p, normal = n, thisCollider = self, otherCollider = other } } };
+			return new Collision { collider = other, contacts = new ContactPoint[] { new ContactPoint { point = p, normal = n } } };
 		}
 
 		static void To(Collider c, string msg, object arg)
