@@ -12,13 +12,20 @@ public class WosTests : System.IDisposable {
 	User u;
 	TileInfoPanel.Panel pn;
 	SingleLobbyManager sm;
-	public WosTests() { Reset(); u = Scenes.Base(); Scenes.Ui(); }
+	public WosTests() {
+		Reset();
+		u = Scenes.Base();
+		Scenes.Ui();
+	}
 	public void Dispose() { DoesNotContain(Debug.logs, l => l.Contains("Exception")); }
 
 	static Material M(string n) => new Material("") { name = n };
 	static string Mats(Tile[] t) => string.Join(" ", t.Select(x => x.renderer.sharedMaterial.name));
 	static void Click(Component c) => c.SendMessage("OnClick");
-	static void Esc() { Input.Press(KeyCode.Escape); Step(); }
+	static void Esc() {
+		Input.Press(KeyCode.Escape);
+		Step();
+	}
 
 	// 3×3 lobby map, tile i at (i/3, i%3), start tile 4; map[i]: '.' not bought, 'x' bought, '#' bought unwalkable
 	Tile[] Map(string map) {
@@ -46,7 +53,10 @@ public class WosTests : System.IDisposable {
 		return ts;
 	}
 
-	static void Open(Tile t) { Click(t); Run(1.2f); }
+	static void Open(Tile t) {
+		Click(t);
+		Run(1.2f);
+	}
 
 	static MultiLobbyManager Lobby() {
 		var go = new GameObject("lobby");
@@ -60,18 +70,21 @@ public class WosTests : System.IDisposable {
 
 	[Fact]
 	public void W01_MultiLobby_JoinsLobbyAndOpensStageRooms() {
-		u.s.userId = "u1"; u.s.lv = 4;
+		u.s.userId = "u1";
+		u.s.lv = 4;
 		PhotonNetwork.AddRoom("r1", new RoomOptions { maxPlayers = 4, customRoomProperties = new Hashtable { { "mapName", "moon" } }, customRoomPropertiesForLobby = new[] { "mapName" } }, "a");
 		PhotonNetwork.AddRoom("r2", new RoomOptions { maxPlayers = 4 }, "b");
 		var m = Lobby();
-		Step(); Equal("Now connecting to game lobby...", JUi.instance.lb_msg.text);
+		Step();
+		Equal("Now connecting to game lobby...", JUi.instance.lb_msg.text);
 		Step();
 		var p = PhotonNetwork.player;
 		Equal(("u1", 4), (p.name, (int)p.customProperties["lv"]));
 		StartsWith("u1", (string)p.customProperties["id"]);
 		var st = new Stage { mapName = "moon" };
 		st.s1.sceneName = "wos_moon";
-		m.OnClick_option(); m.OnClick_multiplayGameTileStart(st);
+		m.OnClick_option();
+		m.OnClick_multiplayGameTileStart(st);
 		True(m.popup_option.isShown);
 		Equal("r1 (1/4)", m.popup_roomList.lb_rooms[0].text);
 		False(m.popup_roomList.lb_rooms[1].gameObject.activeSelf);
@@ -86,7 +99,8 @@ public class WosTests : System.IDisposable {
 	public void W01_AlreadyConnected_KeepsConnection_EscapeWithNoPopupLoadsTitle() {
 		PhotonNetwork.offlineMode = true;
 		var m = Lobby();
-		m.OnClick_option(); Step();
+		m.OnClick_option();
+		Step();
 		True(PhotonNetwork.offlineMode);
 		Equal("", JUi.instance.lb_msg.text);
 		Esc();
@@ -99,7 +113,8 @@ public class WosTests : System.IDisposable {
 	[Fact]
 	public void W02_TileMap_PurchasableNextToBought_PurchaseSavesAndRestores() {
 		u.s.gold = 200;
-		var t = Map("....x...."); Run(0.1f);
+		var t = Map("....x....");
+		Run(0.1f);
 		Equal("cant can cant can des can cant can cant", Mats(t));
 		Equal("150", t[1].r.text_costGold.text);
 		True(t[1].r.icon_gold.activeSelf && !t[0].r.icon_gold.activeSelf);
@@ -110,7 +125,8 @@ public class WosTests : System.IDisposable {
 		Equal("can sel can can des can cant can cant", Mats(t));
 		False(t[1].r.icon_gold.activeSelf);
 		Application.AddScene("map", () => t = Map("....x...."));
-		Application.LoadLevel("map"); Run(0.1f);
+		Application.LoadLevel("map");
+		Run(0.1f);
 		True(t[1].stage.s.isPurchased);
 		Equal("can des can can des can cant can cant", Mats(t));
 	}
@@ -140,7 +156,8 @@ public class WosTests : System.IDisposable {
 	[Fact]
 	public void W03_TilePanel_ShowsStartTile_UpgradesAndEnters() {
 		u.s.gold = 100;
-		var t = Map("....x...."); Run(0.1f);
+		var t = Map("....x....");
+		Run(0.1f);
 		Stage started = null;
 		t[4].action_onClickStart.AddListener(s => started = s);
 		Open(t[4]);
@@ -170,18 +187,21 @@ public class WosTests : System.IDisposable {
 	public void W03_Panel_ByCategoryWalkableAndPurchase(Tile.Category c, string map, string expected) {
 		var t = Map(map);
 		t[4].category = c;
-		Run(0.1f); Open(t[4]);
+		Run(0.1f);
+		Open(t[4]);
 		string s = string.Concat(new[] { pn.root_missionTimeLimt, pn.root_trialInterval, pn.btn_enter }.Select(x => x.activeSelf ? "T" : "F"));
 		Equal(expected, s + " " + pn.lb_tileName.text + " " + Mathf.Round(pn.root.localPosition.x));
 	}
 
 	[Fact]
 	public void W03_Move_WalksThePathThenOffersEnter() {
-		var t = Map("....xx..x"); Run(0.1f);
+		var t = Map("....xx..x");
+		Run(0.1f);
 		Open(t[8]);
 		Equal("2", pn.lb_actionPoint.text);
 		True(pn.btn_move.activeSelf && !pn.btn_enter.activeSelf);
-		Click(pn.btn_move.transform); Run(1);
+		Click(pn.btn_move.transform);
+		Run(1);
 		True(sm.isPlayerMoving);
 		Equal(835, pn.root.localPosition.x, 1);
 		Run(2.5f);
@@ -195,8 +215,10 @@ public class WosTests : System.IDisposable {
 	[Fact]
 	public void W02_W03_NotEnoughGold_RefusesPurchaseAndUpgrade() {
 		u.s.gold = 10;
-		var t = Map("....x...."); Run(0.1f);
-		Click(t[1]); JPopup.instance.OnClick_yes();
+		var t = Map("....x....");
+		Run(0.1f);
+		Click(t[1]);
+		JPopup.instance.OnClick_yes();
 		False(t[1].stage.s.isPurchased);
 		Open(t[4]);
 		pn.btn_upgradeMissionTimeLimit.SetActive(true);
