@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 public class MoversAndFishTests : System.IDisposable {
-	public void Dispose() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception")); }
+	public void Dispose() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 	public MoversAndFishTests() { Engine.Reset(); Random.seed = 7; }
 
 	// A script of the attacker's or the victim's root that answers the bite messages.
@@ -244,14 +244,19 @@ public class MoversAndFishTests : System.IDisposable {
 	[InlineData(FishAi.Type.Hostile, 5, 20, FishAi.State.Flee)] // hp under 10
 	[InlineData(FishAi.Type.Uneatable, 20, 20, FishAi.State.FreeMove)]
 	[InlineData(FishAi.Type.Eatable, 20, -20, FishAi.State.FreeMove)] // player behind
-	public void F01_FishSeeingThePlayer_ActsByType(FishAi.Type type, float hp, float playerZ, FishAi.State state) {
-		Transform player = Node("player", 0, 0, playerZ);
+	public void F01_FishSeeingThePlayer_ActsByType(FishAi.Type type, float hp, float playerAhead, FishAi.State state) {
+		Transform player = Node("player", 0, 0, 0);
 		player.tag = "Player";
-		FishAi f = ((GameObject)Object.Instantiate(Fish(type, hp))).GetComponent<FishAi>();
-		Engine.Run(0.1f);
+		ObjSpawner sp = new GameObject("spawner").AddComponent<ObjSpawner>();
+		sp.p_objs = new[] { Fish(type, hp) };
+		sp.maxObjCount = 1;
+		Engine.Step();
+		FishAi f = Object.FindObjectOfType<FishAi>();
+		player.position = f.transform.position + f.transform.forward * playerAhead;
+		Engine.Run(0.4f);
 		Assert.Equal(state, f.state);
 		// The "FreeMove" that DamageSender sends after a kill, with the player out of sight.
-		player.position = new Vector3(0, 0, -20);
+		player.position = f.transform.position - f.transform.forward * 20;
 		f.SendMessage("FreeMove");
 		Assert.Equal(FishAi.State.FreeMove, f.state);
 	}

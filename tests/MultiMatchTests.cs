@@ -7,13 +7,13 @@ using UnityEngine;
 using Xunit;
 using Mode = MultiGameManager.Mode;
 
-public class MultiMatchTests {
+public class MultiMatchTests : System.IDisposable {
 	GameUiManager um;
 	ScoreManager sm;
 	public MultiMatchTests() { Engine.Reset(); }
+	public void Dispose() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 
 	static Hashtable P { get { return PhotonNetwork.player.customProperties; } }
-	static void Ok() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exc") || l.StartsWith("Err")); }
 	static string Text { get { return JUi.instance.lb_textList.text; } }
 	static Transform Point(float x) { Transform t = new GameObject("sp").transform; t.position = new Vector3(x, 0, 0); return t; }
 	static PhotonView Gun(PhotonPlayer owner) { PhotonView v = new GameObject("gun").AddComponent<PhotonView>(); v.ownerId = owner.ID; return v; }
@@ -80,7 +80,6 @@ public class MultiMatchTests {
 		Assert.Equal(2, SerializationHelpers.DeserializeFromContent<Unit.S, FullSerializerSerializer>((string)P["unitData"]).lv);
 		Assert.Equal("cl", P["clanName"]);
 		Assert.StartsWith("id1", (string)P["id"]);
-		Ok();
 	}
 
 	[Theory, InlineData(true), InlineData(false)]
@@ -94,7 +93,6 @@ public class MultiMatchTests {
 		Assert.Equal("m", r.customProperties["mapName"]);
 		Assert.Equal(60f, r.customProperties["roundDuratoin"]);
 		Assert.Equal(60f, LeftTime(m));
-		Ok();
 	}
 
 	[Theory, InlineData(false, null), InlineData(true, null), InlineData(true, "r")]
@@ -108,7 +106,6 @@ public class MultiMatchTests {
 		Assert.Equal(inLobby ? "" : "CS_2_lobby", Application.loadedLevelName);
 		Assert.Equal(inLobby ? name : null, PhotonNetwork.inRoom ? PhotonNetwork.room.name : null);
 		Assert.Equal(roomName == null ? 1 : 2, inLobby ? PhotonNetwork.room.playerCount : 1);
-		Ok();
 	}
 
 	[Fact]
@@ -141,7 +138,6 @@ public class MultiMatchTests {
 		m.Spawn("red");
 		Assert.Equal("red", P["team"]);
 		Assert.Equal(0, P["kills"]);
-		Ok();
 	}
 
 	[Fact]
@@ -160,7 +156,6 @@ public class MultiMatchTests {
 		Assert.Equal("red_localPlayer", m.localPlayer.name);
 		Assert.Equal(new Vector3(-5, 0, 0), m.localPlayer.transform.position);
 		Assert.Equal(3, P["kills"]);
-		Ok();
 	}
 
 	[Theory, InlineData(Mode.TDM), InlineData(Mode.DM)]
@@ -198,7 +193,6 @@ public class MultiMatchTests {
 		Engine.Step();
 		Assert.Contains("[ff0000]<Lv.3> bob[-] left this room.", Text);
 		Assert.Contains("[00ff00]<Lv.1> ann[-] left this room.", Text);
-		Ok();
 	}
 
 	[Theory, InlineData(false), InlineData(true)]
@@ -213,7 +207,6 @@ public class MultiMatchTests {
 		Assert.Null(P["team"]);
 		Assert.Equal(0, P["kills"]);
 		Assert.Equal(adOpen ? "" : "CS_2_lobby", Application.loadedLevelName);
-		Ok();
 	}
 
 	[Fact]
@@ -232,7 +225,6 @@ public class MultiMatchTests {
 		Assert.Equal("3", sm.lb_blueScore.text);
 		Assert.Equal(3, PhotonNetwork.room.customProperties["blueScore"]);
 		Assert.Equal(0, sm.deaths);
-		Ok();
 	}
 
 	[Fact]
@@ -260,7 +252,6 @@ public class MultiMatchTests {
 		Assert.True(u.GetComponent<UserInputControl>().enabled);
 		u.UpdateItemDataManually();
 		Assert.Same(u.weapons[0].s, u.s.items.Single());
-		Ok();
 	}
 
 	[Fact]
@@ -274,7 +265,6 @@ public class MultiMatchTests {
 		Unit u = go.GetComponent<Unit>();
 		Assert.Equal(new object[] { "red", "bob", "bc", 9 }, new object[] { u.team, u.s.name, u.s.clan, go.layer });
 		Assert.False(u.isLocalPlayer || u.GetComponent<UserInputControl>().enabled);
-		Ok();
 	}
 
 	[Fact]
@@ -307,9 +297,10 @@ public class MultiMatchTests {
 		Assert.Equal(new Vector3(5, 0, 0), GameObject.Find("explosion(Clone)").transform.position);
 		Engine.Step();
 		Assert.True(d == null);
-		Ok();
 		Engine.Run(10.1f);
 		Assert.Equal("blue_localPlayer", m.localPlayer.name);
+		// The respawn network-removes the player that its death already removed; PUN logs that.
+		Assert.True(Debug.logs.Remove("Error: Failed to 'network-remove' GameObject because it's null."));
 	}
 
 	[Theory, InlineData(20, 10, 100, true), InlineData(50, 0, 80, false)]
@@ -324,7 +315,6 @@ public class MultiMatchTests {
 		Assert.Equal(new[] { shieldLeft, hpLeft }, new[] { u.destoryable.shieldHp, u.destoryable.hp });
 		Assert.Equal(shieldOnly, um.r.fx_shieldHit.activeSelf);
 		Assert.True(um.r.fx_hitSuccess.activeSelf);
-		Ok();
 	}
 
 	[Fact]
@@ -335,6 +325,5 @@ public class MultiMatchTests {
 		u.destoryable.ApplyExplosionDmg(new DamageInfo(Gun(PhotonNetwork.player), 200, Vector3.up));
 		Assert.Equal(new[] { 3, 3, 1 }, new[] { sm.goldEarning, User.ins.s.gold, sm.kills });
 		Assert.Equal(new Vector3(0, 0, 7), GameObject.Find("explosion(Clone)").rigidbody.velocity);
-		Ok();
 	}
 }

@@ -5,8 +5,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-public class WorldTests {
+public class WorldTests : System.IDisposable {
 	public WorldTests() { Engine.Reset(); }
+	public void Dispose() { Assert.DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 
 	static GameObject Prefab(string path, string name) { GameObject g = new GameObject(name); Resources.Add(path, g); return g; }
 	static int Count(string name) { return Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith(name)); }
@@ -122,7 +123,6 @@ public class WorldTests {
 		Engine.Run(25);
 		Assert.True(near.hp <= 0 && far.hp <= 0);
 		Assert.False(ai.target);
-		Assert.DoesNotContain(Debug.logs, l => l.Contains("Exception"));
 	}
 
 	[Fact]

@@ -17,7 +17,7 @@ public class WosTests : System.IDisposable {
 		u = Scenes.Base();
 		Scenes.Ui();
 	}
-	public void Dispose() { DoesNotContain(Debug.logs, l => l.Contains("Exception")); }
+	public void Dispose() { DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 
 	static Material M(string n) => new Material("") { name = n };
 	static string Mats(Tile[] t) => string.Join(" ", t.Select(x => x.renderer.sharedMaterial.name));
@@ -83,6 +83,7 @@ public class WosTests : System.IDisposable {
 		StartsWith("u1", (string)p.customProperties["id"]);
 		var st = new Stage { mapName = "moon" };
 		st.s1.sceneName = "wos_moon";
+		Application.AddScene("wos_moon", () => { });
 		m.OnClick_option();
 		m.OnClick_multiplayGameTileStart(st);
 		True(m.popup_option.isShown);
@@ -97,6 +98,7 @@ public class WosTests : System.IDisposable {
 
 	[Fact]
 	public void W01_AlreadyConnected_KeepsConnection_EscapeWithNoPopupLoadsTitle() {
+		Application.AddScene("wos_1_title", () => { });
 		PhotonNetwork.offlineMode = true;
 		var m = Lobby();
 		m.OnClick_option();
@@ -220,6 +222,7 @@ public class WosTests : System.IDisposable {
 		Click(t[1]);
 		JPopup.instance.OnClick_yes();
 		False(t[1].stage.s.isPurchased);
+		Equal("Not enough gold.", JUi.instance.lb_popMsg.text);
 		Open(t[4]);
 		pn.btn_upgradeMissionTimeLimit.SetActive(true);
 		Click(pn.btn_upgradeMissionTimeLimit.transform);

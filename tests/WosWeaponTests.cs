@@ -14,7 +14,7 @@ public class WosWeaponTests : System.IDisposable {
 		new GameObject("pool", typeof(PoolManager));
 		PhotonNetwork.offlineMode = true; PhotonNetwork.CreateRoom("x"); Step();
 	}
-	public void Dispose() { DoesNotContain(Debug.logs, l => l.Contains("Exception")); }
+	public void Dispose() { DoesNotContain(Debug.logs, l => l.StartsWith("Exception") || l.StartsWith("Error")); }
 
 	static int Played => AudioSource.played.Count;
 	static int Live<T>() where T : Object => Object.FindObjectsOfType<T>().Length;
