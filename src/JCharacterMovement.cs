@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Moves the character's rigidbody: walks along the move input (world space, length up to 1),
-/// turns toward the aim point (not at all when it is the body's own position), and carries pushes from AddSpeed until landing.
+/// turns toward the aim point (not at all when it is the body's own position), and carries
+/// pushes from AddSpeed until landing.
 /// </summary>
 public class JCharacterMovement : MonoBehaviour
 {

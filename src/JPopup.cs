@@ -107,7 +107,8 @@ public class JPopup : MonoBehaviour {
 
 	public void OnClick_result() {
 		r.popup_result.Hide();
-		// As the pause popup's "yes" does: offline mode ends before the lobby loads, so the lobby's Start will connect.
+		// As the pause popup's "yes" does: offline mode ends before the lobby loads, so the
+		// lobby's Start will connect.
 		PhotonNetwork.offlineMode = false;
 		App.ins.LoadLevel(resultSceneName);
 	}
