@@ -25,7 +25,6 @@ public static class PhotonNetwork
 	static bool online, connecting, offline, lobby;
 	static string region;
 	static int serverMs, session;
-	static List<Action> pending = new List<Action>();
 	static List<Room> rooms = new List<Room>();
 	static List<GameObject> instantiated = new List<GameObject>();
 	internal static Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
@@ -82,7 +81,7 @@ public static class PhotonNetwork
 		}
 		offline = online = connecting = lobby = false;
 		session++;
-		pending.Add(() => { if (wasInRoom) Send("OnLeftRoom"); Send("OnDisconnectedFromPhoton"); });
+		Engine.NextFrame(() => { if (wasInRoom) Send("OnLeftRoom"); Send("OnDisconnectedFromPhoton"); });
 	}
 
 	public static bool CreateRoom(string roomName) { return Enter(roomName, null, true, false); }
@@ -95,7 +94,7 @@ public static class PhotonNetwork
 		if (offline && room == null)
 		{
 			Join(new Room(name, options));
-			pending.Add(() => Joined(true));
+			Engine.NextFrame(() => Joined(true));
 			return true;
 		}
 		if (!online || connecting || room != null) { Debug.LogError("Operation failed. Client is not on Master Server or not yet ready to call operations."); return false; }
@@ -200,10 +199,10 @@ public static class PhotonNetwork
 	static void Op(Action a)
 	{
 		int s = session;
-		pending.Add(() => { if (s == session) a(); });
+		Engine.NextFrame(() => { if (s == session) a(); });
 	}
 
-	internal static void Later(string msg, object arg) { pending.Add(() => Send(msg, arg)); }
+	internal static void Later(string msg, object arg) { Engine.NextFrame(() => Send(msg, arg)); }
 
 	static void Send(string msg, object arg = null)
 	{
@@ -220,7 +219,6 @@ public static class PhotonNetwork
 		region = null;
 		serverMs = 0;
 		session++;
-		pending.Clear();
 		rooms.Clear();
 		instantiated.Clear();
 		views.Clear();
@@ -229,8 +227,5 @@ public static class PhotonNetwork
 	internal static void Update()
 	{
 		serverMs += (int)(Time.fixedDeltaTime * 1000 + 0.5f);
-		List<Action> now = pending;
-		pending = new List<Action>();
-		foreach (Action a in now) a();
 	}
 }

@@ -24,7 +24,7 @@ namespace UnityEngine {
 		static partial void ResetTweens();
 		static partial void UpdateTweens();
 		static List<Action> nextFrame = new List<Action>();
-		// stand-in: runs the action at the start of the next frame (A* paths, Unity Ads)
+		// stand-in: runs the action at the start of the next frame (Photon callbacks, A* paths, Unity Ads)
 		internal static void NextFrame(Action a) { nextFrame.Add(a); }
 		public static void Reset() {
 			foreach (GameObject g in objs.ToArray()) Kill(g);
