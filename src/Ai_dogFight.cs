@@ -40,9 +40,10 @@ public class Ai_dogFight : BaseBehavior {
         isExceedLimit = true;
         StopCoroutine("IEnum_update");
 
-        // Reflecting off a horizontal plane flips only the vertical part of forward, so a climb
-        // becomes an equal dive.
+        // Reflecting off a horizontal plane flips only the vertical part of forward and of the
+        // velocity that the facing follows below, so a climb becomes an equal dive.
         transform.forward = Vector3.Reflect(transform.forward, -Vector3.up);
+        rigidbody.velocity = Vector3.Reflect(rigidbody.velocity, -Vector3.up);
 
 
 
@@ -60,6 +61,7 @@ public class Ai_dogFight : BaseBehavior {
 
           if(t<0)  {
 
+            StopCoroutine("IEnum_update");
             StartCoroutine("IEnum_update");
             break;
           }
@@ -103,6 +105,7 @@ public class Ai_dogFight : BaseBehavior {
     }
 
     // Only restart update when no collision
+    StopCoroutine("IEnum_update");
     StartCoroutine("IEnum_update");
     
     yield return new WaitForFixedUpdate();
@@ -138,6 +141,7 @@ public class Ai_dogFight : BaseBehavior {
       StopAllCoroutines();
 
 			StartCoroutine("IEnum_update");
+      StartCoroutine("IEnum_checkHeight");
 
 
   }

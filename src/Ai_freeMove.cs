@@ -47,7 +47,7 @@ public class Ai_freeMove : MonoBehaviour {
 
 		while(true)  {
 
-      if(transform.position.y > maxHeight) {
+      if(transform.position.y > maxHeight && transform.forward.y > 0) {
         // Flips the vertical part of forward. speed keeps the last randomly picked value.
         transform.forward = Vector3.Reflect(transform.forward, -Vector3.up);
         rigidbody.velocity = transform.forward * speed;

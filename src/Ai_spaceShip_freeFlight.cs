@@ -10,7 +10,7 @@ public class Ai_spaceShip_freeFlight : BaseBehavior {
 	
 	public LayerMask layerMask;
 
-	Quaternion rot;
+	Quaternion rot = Quaternion.identity;
 
 
 	float t2;

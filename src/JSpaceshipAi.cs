@@ -16,17 +16,19 @@ public class JSpaceshipAi : MonoBehaviour{
 	float angularDamp;
 
 	/// <summary>
-	/// Once every fixed step, this picks fight when a target is set and patrol otherwise.
+	/// Picks fight when a target is set and patrol otherwise, and switches when that changes.
 	/// </summary>
 	IEnumerator Start () {
 
 		while(true)	{
 			if(target)	{
-				StopAllCoroutines();
+				StopCoroutine("IEnum_patrol");
 				StartCoroutine("IEnum_fight");
+				while(target) yield return new WaitForFixedUpdate();
 			}	else {
-				StopAllCoroutines();
+				StopCoroutine("IEnum_fight");
 				StartCoroutine("IEnum_patrol");
+				while(!target) yield return new WaitForFixedUpdate();
 			}
 
 			yield return new WaitForFixedUpdate();

@@ -87,18 +87,23 @@ public class MoversAndFishTests : System.IDisposable {
 		Assert.True(Vector3.Angle(hunter.transform.forward, foe.position - hunter.position) < 6); // from 16.7°
 		Assert.Equal(100f, l8.core.localEulerAngles.y, 2); Assert.Equal(210f, l8.shell.localEulerAngles.y, 2);
 		Assert.True(Mathf.Abs(legs.position.z) < 1e-3f && (legs.position - new Vector3(0, -5000, 0)).magnitude > 50);
+		Assert.True(free.rotation == Quaternion.identity); // a valid heading (x and y at 0) before wandering starts
 		Engine.Run(4.5f);
 		// the right probe hit the rock 5 times (-50°), applied once wandering starts at 5 s
 		Assert.Equal(100f, free.velocity.magnitude, 2); Assert.True(free.transform.forward.x < -0.5f);
 		Assert.True(pat.transform.forward.x > 0.9f); // turned toward the nearest waypoint, not the first
+		Transform foe2 = pat.GetComponent<JSpaceshipAi>().target = Node("foe2", 1250, -9000, 1300);
+		Engine.Run(1);
+		Assert.True(Vector3.Angle(pat.transform.forward, foe2.position - pat.position) < 20); // a target set later starts the fight
 	}
 
 	[Fact]
 	public void W07_DogFight_AboveHeightLimitDivesAndClimbsOffTheGround() {
-		Rigidbody dog = Body("dog", 0, 3000, 0);
+		Rigidbody dog = Body("dog", 0, 0, 0);
 		dog.transform.rotation = Quaternion.Euler(-45, 0, 0);
 		Ai_dogFight df = dog.gameObject.AddComponent<Ai_dogFight>();
 		df.target = Body("up", 0, 9000, 100).transform; df.followObj = Node("cam", 0, 0, 0);
+		Engine.Step(); dog.transform.position = new Vector3(0, 3000, 0); df.StartAttack(); // the attack keeps the height check
 		Engine.Run(1);
 		// the nose flips down and the push bends the dive steeper; the chase (pull toward the target above) is stopped
 		Assert.True(dog.transform.forward.y < -0.7f && dog.velocity.magnitude < 70);

@@ -102,7 +102,7 @@ namespace Wos
 		{
 			GameObject shotObj = PoolManager.ins.GetObjectFromPool(p_missile, spawnPos, spawnRot);
 			PhotonView targetPView = PhotonView.Find(targetViewId);
-			shotObj.GetComponent<JMissile>().Init(pView, pow, targetPView.GetComponentInChildren<J.Detectable>().indicatorTargetRoot);
+			shotObj.GetComponent<JMissile>().Init(pView, pow, targetPView ? targetPView.GetComponentInChildren<J.Detectable>().indicatorTargetRoot : null);
 			
 			audio.Play();
 		}
@@ -133,6 +133,7 @@ namespace Wos
 					Quaternion initLocalRot = Quaternion.AngleAxis(spreadAngle, Vector3.right);
 					for (int j = 0; j < missilePerOneEnemy; j++)
 					{
+						if (!detectedObj) break;
 						fireRoot.localRotation = Quaternion.Euler(0, 0, angleBetweenMissiles * j) * initLocalRot;
 
 						// The RPC path needs a view on both sides; without one the missile is

@@ -25,8 +25,8 @@ namespace Wos
 
 		void Start()
 		{
-			// Spread is applied to root_fire relative to this transform's starting local rotation.
-			initLocalRot = transform.localRotation;
+			// Spread is applied to root_fire relative to its own starting local rotation.
+			initLocalRot = root_fire.localRotation;
 		}
 
 		public override void Init (Item.S s, Unit owner)
