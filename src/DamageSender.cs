@@ -29,6 +29,7 @@ public class DamageSender : MonoBehaviour
 			case "Attackable":
 
 				target = other.GetComponent<DamageController>().rootObj;
+				bool wasAlive = target.GetComponent<BasicStat>().currentHp > 0;
 				other.GetComponent<DamageController>().ApplyDamage(stat.attackPower);
 
 				if (target.GetComponent<BasicStat>().currentHp > 0)
@@ -37,9 +38,9 @@ public class DamageSender : MonoBehaviour
 				}
 				else
 				{
-					// Sent for the killing hit only: after it, isUntouchable stays true, so later
-					// hits do nothing.
-					if (!other.GetComponent<DamageController>().isUntouchable)
+					// Sent for the killing hit only: other hits in its frame found no hp left, and
+					// after it isUntouchable stays true, so later hits do nothing.
+					if (wasAlive && !other.GetComponent<DamageController>().isUntouchable)
 						rootObj.SendMessage("DestroySomething", target);
 				}
 				

@@ -157,7 +157,7 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
         roomOption.maxPlayers = (byte)User.ins.selectedStage.s1.maxPlayers;
         roomOption.isOpen = true;
         roomOption.isVisible = true;
-        roomOption.customRoomPropertiesForLobby = new String[] { "mapName", "content", "scoreRed", "scoreBlue" };
+        roomOption.customRoomPropertiesForLobby = new String[] { "mapName", "content", "redScore", "blueScore" };
         TypedLobby typedLobby = new TypedLobby();
 
         PhotonNetwork.JoinOrCreateRoom(roomName, roomOption, typedLobby);
@@ -259,7 +259,7 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
         StopCoroutine("IEnum_actionOnPlayerDestroyed");
         JUi.instance.PopMessage(JUi.MsgType.Notice, JLang.Get("Round End", "라운드 종료"), 2);
         if (localPlayer) PhotonNetwork.Destroy(localPlayer);
-        um.r.popup_tdmPause.Show();
+        (mode == Mode.DM ? um.r.popup_dmPause : um.r.popup_tdmPause).Show();
         yield return new WaitForSeconds(2);
         JUi.instance.PopMessage(JUi.MsgType.Notice, JLang.Get("Next round will be started soon.", "곧 다음 라운드가 시작됩니다."), 2);
         yield return new WaitForSeconds(5);
@@ -375,8 +375,8 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
     void OnPhotonPlayerDisconnected(PhotonPlayer remotePlayer)
     {
         String teamName = (String)remotePlayer.customProperties["team"];
-        // Assumes the remote player published lv. A missing key makes the int unboxing throw.
-        int lv = (int)remotePlayer.customProperties["lv"];
+        // A player who left before publishing lv (it goes with the team) shows as Lv.0.
+        int lv = remotePlayer.customProperties["lv"] as int? ?? 0;
         if (teamName == null || teamName == String.Empty)
         {
             JUi.instance.ShowTextList(J.Methods.GetColorString((Color32)Color.green, "<Lv." + lv + "> " + remotePlayer.name) + " left this room.");

@@ -46,8 +46,8 @@ public class SingleGameManager : FullInspector.BaseBehavior
 
         Resources.UnloadUnusedAssets ();
 
-        // A live connection is closed first. OnDisconnectedFromPhoton then switches to offline
-        // mode and creates the room.
+        // A live connection is closed first. OnDisconnectedFromPhoton then runs Start again, which
+        // switches to offline mode and creates the room.
         if (PhotonNetwork.connected)
         {
             PhotonNetwork.Disconnect();
@@ -70,7 +70,7 @@ public class SingleGameManager : FullInspector.BaseBehavior
             roomOption.maxPlayers = (byte)User.ins.selectedStage.s1.maxPlayers;
             roomOption.isOpen = true;
             roomOption.isVisible = true;
-            roomOption.customRoomPropertiesForLobby = new String[] { "mapName", "content", "scoreRed", "scoreBlue" };
+            roomOption.customRoomPropertiesForLobby = new String[] { "mapName", "content", "redScore", "blueScore" };
             TypedLobby typedLobby = new TypedLobby();
 
             PhotonNetwork.JoinOrCreateRoom ("offLineRoom", roomOption, typedLobby);
@@ -125,8 +125,7 @@ public class SingleGameManager : FullInspector.BaseBehavior
     void OnDisconnectedFromPhoton()
     {
         if (!enabled) return;
-        PhotonNetwork.offlineMode = true;
-        PhotonNetwork.CreateRoom("offLineRoom");
+        Start();
     }
 
     void OnJoinedRoom()

@@ -128,6 +128,7 @@ public class SoldierAi : AI
             {
                 StopCoroutine("IEnum_meleeAttackMove");
                 StopCoroutine("IEnum_rangeAttackMove");
+                StopCoroutine("IEnum_rangeAttack");
                 StartCoroutine("IEnum_meleeAttackMove");
             }
             else
@@ -194,6 +195,7 @@ public class SoldierAi : AI
             {
                 StopCoroutine("IEnum_meleeAttackMove");
                 StopCoroutine("IEnum_rangeAttackMove");
+                StopCoroutine("IEnum_rangeAttack");
                 StartCoroutine("IEnum_meleeAttackMove");
             }
             else
@@ -250,9 +252,9 @@ public class SoldierAi : AI
 
             yield return null;
         }
-        // Reached after a break or its own death. The path result goes back through
-        // OnPathComplete.
-        seeker.StartPath(transform.position, target.transform.position, OnPathComplete);
+        // Reached after a break or its own death. Only a break asks for a new path, whose result
+        // goes back through OnPathComplete.
+        if (destroyable.hp > 0) seeker.StartPath(transform.position, target.transform.position, OnPathComplete);
     }
 
     /// <summary>
@@ -408,8 +410,8 @@ public class SoldierAi : AI
                             if (detector.detectedObjs[i] == true)
                             {
                                 closestOne = detector.detectedObjs[i].transform;
+                                target = closestOne.GetComponent<Destroyable>();
                             }
-                            target = closestOne.GetComponent<Destroyable>();
                         }
                     }
                 }

@@ -136,9 +136,12 @@ public class CharacterTests : IDisposable {
 		Resources.Add(null, ind);
 		var d = Det(true);
 		var e = Enemy(ind);
+		e.isShowDistance = true;
+		e.maxDistanceToShow = 2;
 		Step();
 		e.transform.position = V(0, 0, 3);
 		Run(0.8f);
+		Equal(Vector3.zero, e.ins_indicator.transform.localScale); // hidden beyond the distance shown
 		True(d.detectedObjs.Single() == e.gameObject && e.isDetected && !e.isLockedOn);
 		Equal("<Lv.2> bot", e.ins_indicator.transform.FindChild("lb_name").GetComponent<UILabel>().text);
 		Run(0.2f);

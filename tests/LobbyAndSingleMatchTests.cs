@@ -198,6 +198,7 @@ public class LobbyAndSingleMatchTests : System.IDisposable {
 		Engine.Run(0.1f);
 		Assert.True(PhotonNetwork.offlineMode);
 		Assert.Equal("offLineRoom", PhotonNetwork.room.name);
+		Assert.Equal("Desert", PhotonNetwork.room.customProperties["mapName"]);
 		Assert.NotNull(sgm.localPlayer);
 	}
 

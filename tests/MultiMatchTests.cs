@@ -160,7 +160,8 @@ public class MultiMatchTests : System.IDisposable {
 
 	[Theory, InlineData(Mode.TDM), InlineData(Mode.DM)]
 	public void Escape_TogglesTheModesPausePopup(Mode mode) {
-		Match(true, mode);
+		MultiGameManager m = Match(true, mode);
+		User.ins.selectedStage.s1.roundDuration = 1;
 		Engine.Run(0.1f);
 		Popup mine = mode == Mode.TDM ? um.r.popup_tdmPause : um.r.popup_dmPause;
 		Popup other = mode == Mode.TDM ? um.r.popup_dmPause : um.r.popup_tdmPause;
@@ -172,6 +173,9 @@ public class MultiMatchTests : System.IDisposable {
 		Engine.Step();
 		Assert.True(mine.isShown);
 		Assert.False(other.isShown);
+		m.Spawn("blue");
+		Engine.Run(2);
+		Assert.True(mine.isShown && !other.isShown); // the round end shows the mode's popup too
 	}
 
 	[Fact]
@@ -179,7 +183,6 @@ public class MultiMatchTests : System.IDisposable {
 		Room c = PhotonNetwork.AddRoom("c", new RoomOptions { maxPlayers = 4 });
 		PhotonPlayer bob = c.AddPlayer("bob"), ann = c.AddPlayer("ann");
 		bob.SetCustomProperties(new Hashtable { { "team", "red" }, { "lv", 3 } });
-		ann.SetCustomProperties(new Hashtable { { "lv", 1 } });
 		MultiGameManager m = Match();
 		Engine.Run(0.1f);
 		m.Spawn("blue");
@@ -192,7 +195,7 @@ public class MultiMatchTests : System.IDisposable {
 		c.RemovePlayer(ann);
 		Engine.Step();
 		Assert.Contains("[ff0000]<Lv.3> bob[-] left this room.", Text);
-		Assert.Contains("[00ff00]<Lv.1> ann[-] left this room.", Text);
+		Assert.Contains("[00ff00]<Lv.0> ann[-] left this room.", Text);
 	}
 
 	[Theory, InlineData(false), InlineData(true)]

@@ -131,10 +131,30 @@ public class WorldTests : System.IDisposable {
 		PortableWeapon knife = Weapon("knife", PortableWeapon.Type.Knife, 0);
 		JCharacter c = Soldier(knife, knife, knife, knife, knife);
 		DestroyableHuman h = Human(new Vector3(1.8f, 0, 0), 10);
-		c.GetComponentInChildren<J.Detector>().detectedObjs.Add(h.gameObject);
+		GameObject gone = new GameObject("gone");
+		Object.Destroy(gone);
+		Engine.Step();
+		c.GetComponentInChildren<J.Detector>().detectedObjs.AddRange(new[] { gone, h.gameObject }); // a destroyed entry first
 		Engine.Run(30);
 		Assert.True(h.hp < 100);
 		Assert.Empty(Object.FindObjectsOfType<Bullet>());
+	}
+
+	[Fact]
+	public void SoldierAi_ChangedToTheKnife_StopsTheRangedFire() {
+		Match();
+		PortableWeapon gun = Weapon("gun", PortableWeapon.Type.Gun, 1000), knife = Weapon("knife", PortableWeapon.Type.Knife, 1);
+		knife.gameObject.AddComponent<AudioSource>();
+		knife.aClip_fire = AudioClip.Create("swing", 1, 1, 1000, false, false);
+		JCharacter c = Soldier(gun, gun, gun, gun, gun);
+		Human(new Vector3(8, 0, 0), 8).hp = 1000;
+		while (Object.FindObjectsOfType<Bullet>().Length == 0) Engine.Step();
+		c.OnItemSelected("knife");
+		Engine.Run(4);
+		System.Func<int> swings = () => AudioSource.played.Count(a => a == knife.aClip_fire);
+		int n = swings();
+		Engine.Run(2); // walking to the target, still beyond the knife's reach
+		Assert.Equal(n, swings());
 	}
 
 	[Fact]

@@ -424,7 +424,7 @@ IEnumerator IEnum_initByEventCaster() {
 			else {
 				lb_dist.enabled = false;
 			}
-			ins_indicator.transform.localScale = Vector3.one * alpha;
+			ins_indicator.transform.localScale = Vector3.one * Mathf.Max(0, alpha);
 			
 			yield return wait;
 		}
