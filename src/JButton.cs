@@ -11,13 +11,14 @@ public class JButton : MonoBehaviour
     public Material mat_notPressed;
 
     /// <summary>
-    /// Only a press (true) starts the cycle; a release does nothing, because the targets are
-    /// deactivated by the timer.
+    /// Only a press (true) starts the cycle, restarting one still running; a release does nothing,
+    /// because the targets are deactivated by the timer.
     /// </summary>
     public void OnPressed(bool isPressed)
     {
         if (isPressed == true)
         {
+            StopCoroutine("IEnum_onPressed");
             StartCoroutine("IEnum_onPressed");
         }
     }

@@ -47,8 +47,10 @@ public class JCharacter : Unit
 		{
 			gameObject.name = "remote";
 
-			// The key must match the one written at the end of OnItemSelected.
-			Rpc_weaponChange((string)pView.owner.customProperties["currentItem"]); // 내 것은 착용했지만 상대방의 것은 착용 시켜주지 않았기 때문에 입장시 착용처리
+			// The key must match the one written at the end of OnItemSelected. An owner that has
+			// stored none yet equips through its own weapon change RPC.
+			if (pView.owner.customProperties["currentItem"] != null)
+				Rpc_weaponChange((string)pView.owner.customProperties["currentItem"]); // 내 것은 착용했지만 상대방의 것은 착용 시켜주지 않았기 때문에 입장시 착용처리
 		}
 		
 		if (_isAi)
@@ -113,11 +115,12 @@ public class JCharacter : Unit
 			return;
 		}
 
-		// A selection arriving mid-change is dropped, not queued.
+		// A selection arriving mid-change is dropped, neither queued nor stored.
 		if (isWeaponChanging == false)
 		{
 			pView.RPC ("Rpc_weaponChange", PhotonTargets.All, itemName);
 		}
+		else return;
 
 		Joystic.ins.SetZoomZero();
 

@@ -43,6 +43,8 @@ public class JCharacterAction : MonoBehaviour
 
     void OnDestroy()
     {
+        if (joystick && joystick.btn_action)
+            UIEventListener.Get(joystick.btn_action.gameObject).onPress -= OnPress_actoin;
     }
 
     void OnPress_actoin(GameObject go, bool isPressed)

@@ -42,7 +42,7 @@ public class JWaterObject : MonoBehaviour
 
 	void OnTriggerStay(Collider col)
 	{
-		if (jWater) 
+		if (jWater && col.gameObject.layer == 4) 
 		{
 			// More than 3 below the surface gives a 3×mass lift and stops the loop sound. Between
 			// 1.3 and 3 deep gives a 0.5×mass lift. Above that, gravity returns.
@@ -84,15 +84,17 @@ public class JWaterObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaving restores gravity and zero drag and removes the splash loop.
+	/// Leaving the water restores gravity and zero drag, stops the loop sound and removes the
+	/// splash loop.
 	/// </summary>
 	void OnTriggerExit(Collider col)
 	{
-		if (jWater) 
+		if (jWater && col.gameObject.layer == 4) 
 		{
 			jWater = null;
 			rigidbody.useGravity = true;
 			rigidbody.drag = 0f;
+			if (audio_waterSplahsLoop && audio.isPlaying) audio.Stop();
 
 			if (ins_ptcWaterSplashLoop)
 				Destroy(ins_ptcWaterSplashLoop);

@@ -204,8 +204,12 @@ public class CharacterTests : IDisposable {
 		var bob = Bob();
 		var r = Char(bob);
 		bob.SetCustomProperties(new Hashtable { { "currentItem", "pistol" } });
+		var ann = PhotonNetwork.room.AddPlayer("ann");
+		var n = Char(ann);
+		ann.customProperties.Remove("currentItem"); // none stored yet
 		Step();
 		True(r.name == "remote" && r.currentWeapon.s.name == "pistol");
+		True(n.name == "remote" && n.currentWeapon == null);
 	}
 
 	GameObject Actor(string tag, float z, float w, float x = 0) {

@@ -248,9 +248,17 @@ public class WorldTests : System.IDisposable {
 		Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("JumpFall"));
 		Assert.NotNull(o.transform.Find("loop(Clone)"));
 		Engine.Run(0.5f);
-		Assert.True(o.rigidbody.velocity.y > 0);
+		Assert.InRange(o.rigidbody.velocity.y, 1f, 1.1f); // lifted once, though inside the probe too
+		probe.transform.position = Vector3.down * 9;
+		Engine.Step();
+		Assert.Equal(1f, o.rigidbody.drag); // leaving another trigger keeps the water state
+		o.audio_waterSplahsLoop = o.audip_splashBig;
+		o.transform.position = Vector3.down * 2;
+		Engine.Step();
+		Assert.True(o.audio.isPlaying);
 		o.transform.position = Vector3.up * 3;
 		Engine.Step();
+		Assert.False(o.audio.isPlaying);
 		Assert.True(o.rigidbody.useGravity);
 		Assert.Equal(0f, o.rigidbody.drag);
 		Assert.Equal(2, Count("poolSplash"));
