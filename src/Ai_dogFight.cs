@@ -116,8 +116,8 @@ public class Ai_dogFight : BaseBehavior {
   // On collided
   void OnCollisionEnter(Collision col) {
 
-    // Scaling by up*0.1 zeroes x and z, leaving the ship pointing straight up or down.
-    transform.forward = Vector3.Scale(Vector3.Reflect(transform.forward, col.contacts[0].normal), Vector3.up * 0.1f).normalized;
+    // The reflected heading keeps a tenth of its vertical part, so the ship turns back mostly level.
+    transform.forward = Vector3.Scale(Vector3.Reflect(transform.forward, col.contacts[0].normal), new Vector3(1, 0.1f, 1)).normalized;
 
     StopCoroutine("IEnum_update");
     StopCoroutine("IEnum_reflect");

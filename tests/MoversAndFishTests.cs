@@ -112,8 +112,8 @@ public class MoversAndFishTests : System.IDisposable {
 		df = low.gameObject.AddComponent<Ai_dogFight>(); df.target = Body("far", 0, 3, 5000).transform; df.followObj = Node("cam2", 0, 0, 0);
 		Node("ground", 0, -5, 0).gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 10, 100);
 		Engine.Run(0.3f);
-		Near(Vector3.up, low.transform.forward); // the reflected heading keeps only its vertical part
-		Assert.True(low.velocity.y > 10);
+		Near(new Vector3(0, 0.1f, 1).normalized, low.transform.forward, 0.05f); // the reflected heading keeps a tenth of its vertical part
+		Assert.True(low.velocity.y > 1 && low.velocity.z > 50);
 	}
 
 	[Fact]

@@ -61,7 +61,7 @@ public class MultiMatchTests : System.IDisposable {
 		PhotonNetwork.CreateRoom("x");
 		Engine.Step();
 		P["unitData"] = SerializationHelpers.SerializeToContent<Unit.S, FullSerializerSerializer>(new Unit.S { lv = 4, name = "x" });
-		P["clanName"] = "cl";
+		P["clanName"] = "cl"; P["lv"] = 2;
 		return PhotonNetwork.Instantiate("unit", Vector3.zero, Quaternion.identity, 0).GetComponent<Unit>();
 	}
 

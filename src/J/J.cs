@@ -197,7 +197,7 @@ public class Destroyable : BaseBehavior<FullInspector.FullSerializerSerializer> 
 				sm.ChangeGoldEarning(unit.prizeGold);		
 				sm.AddKills();
 			
-				if (pView == null) {
+				if (pView != null) {
 					string attackerColorName = Methods.GetColorName("blue", (int)attacker.customProperties["lv"], attacker.name);
 					string deadColorName = Methods.GetColorName("red", unit.s.lv, unit.s.name);	
 					JUi.instance.ShowTextList(attackerColorName + " destroyed " + deadColorName + ".");
