@@ -1,10 +1,7 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class DamageSender : MonoBehaviour
 {
-	static Dictionary<string, int> tt;
-
 	GameObject rootObj;
 	
 	BasicStat stat;

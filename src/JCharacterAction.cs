@@ -10,7 +10,6 @@ public class JCharacterAction : MonoBehaviour
     JCharacterMovement movement;
     TpsInput input;
     TpsAniControl ani;
-    static Dictionary<string, int> sb;
     Animator anim;
     Joystic joystick;
     TpsCam tpsCam;
