@@ -135,7 +135,7 @@ public class CharacterNetControl : NetControl
     void Rpc_fire(Vector3 pos, Quaternion rot)
     {
         // Skipped when no weapon is equipped.
-        if ((bool)character.currentWeapon)
+        if (character.currentWeapon)
         {
             character.currentWeapon.OnRpc_fire(pos, rot);
         }

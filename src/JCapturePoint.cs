@@ -38,7 +38,7 @@ public class JCapturePoint : MonoBehaviour
                 isFlagChanged = true;
                 render_flag.material = mat_blueFlag;
                 capturePoint = 60;
-                MonoBehaviour.print("?????");
+                print("?????");
             }
         }
         else

@@ -351,7 +351,7 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
             // Only the master seeds the timer. Other clients take it from the stream.
             leftTime = User.ins.selectedStage.s1.roundDuration;
         }
-        ChatManager.ins.SendMsg(J.Methods.GetColorString((Color32)Color.green, "<Lv." + User.ins.s.lv + "> " + PhotonNetwork.player.name) + " entered this room.");
+        ChatManager.ins.SendMsg(J.Methods.GetColorString(Color.green, "<Lv." + User.ins.s.lv + "> " + PhotonNetwork.player.name) + " entered this room.");
 
         switch (mode) {
 		case Mode.TDM:
@@ -379,7 +379,7 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
         int lv = remotePlayer.customProperties["lv"] as int? ?? 0;
         if (teamName == null || teamName == String.Empty)
         {
-            JUi.instance.ShowTextList(J.Methods.GetColorString((Color32)Color.green, "<Lv." + lv + "> " + remotePlayer.name) + " left this room.");
+            JUi.instance.ShowTextList(J.Methods.GetColorString(Color.green, "<Lv." + lv + "> " + remotePlayer.name) + " left this room.");
         }
         else
         {
