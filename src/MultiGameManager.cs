@@ -58,9 +58,8 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
         if (isStarted) return;
         Resources.UnloadUnusedAssets();
 
-        String s1 = "Now connecting to the game room and Loading Ads.\nPlease understand Ads to maintain server and inprove the game.";
-        String s2 = "게임룸에 접속중입니다. 곧 광고가 로딩됩니다. 광고는 서버유지와 게임개선을 위해 필요하니 모쪼록 이해부탁드립니다.";
-        JUi.instance.Show_msg(JLang.Get(s1, s2));
+        JUi.instance.Show_msg(JLang.Get("Now connecting to the game room and Loading Ads.\nPlease understand Ads to maintain server and inprove the game.",
+            "게임룸에 접속중입니다. 곧 광고가 로딩됩니다. 광고는 서버유지와 게임개선을 위해 필요하니 모쪼록 이해부탁드립니다."));
         
         if (isToConnectRandomRoom)
         {
@@ -144,9 +143,8 @@ public class MultiGameManager : FullInspector.BaseBehavior<FullSerializerSeriali
         Hashtable ht = new Hashtable();
         // The whole stage setup travels with the room. Only keys listed in
         // customRoomPropertiesForLobby show up in the lobby room list.
-        String scene = SerializationHelpers.SerializeToContent<Stage.S1, FullSerializerSerializer>(User.ins.selectedStage.s1);
         ht.Add("mapName", User.ins.selectedStage.mapName);
-        ht.Add("content", scene);
+        ht.Add("content", SerializationHelpers.SerializeToContent<Stage.S1, FullSerializerSerializer>(User.ins.selectedStage.s1));
         ht.Add("redScore", 0);
         ht.Add("blueScore", 0);
         ht.Add("roundDuratoin", User.ins.selectedStage.s1.roundDuration);

@@ -55,12 +55,11 @@ public class SingleGameManager : FullInspector.BaseBehavior
         else
         {
             PhotonNetwork.offlineMode = true;
-            String scene = SerializationHelpers.SerializeToContent<Stage.S1, FullSerializerSerializer>(User.ins.selectedStage.s1);
             // Same room properties as the multiplayer room, so room-level data has the same shape
             // offline.
             Hashtable ht = new Hashtable();
             ht.Add("mapName", User.ins.selectedStage.mapName);
-            ht.Add("content", scene);
+            ht.Add("content", SerializationHelpers.SerializeToContent<Stage.S1, FullSerializerSerializer>(User.ins.selectedStage.s1));
             ht.Add("redScore", 0);
             ht.Add("blueScore", 0);
             ht.Add("roundDuratoin", User.ins.selectedStage.s1.roundDuration);
